@@ -1,0 +1,69 @@
+using System;
+using Melviren.Common.Interop.MelvirenCoreObjects;
+using Melmedex.Common.Interop.MelvirenCoreObjects;
+using Melviren.Common.Utilities;
+using Melmedex.Common.Interop.CAERepObjects;
+using Melmedex.Common.Interop;
+using Melmedex.Common.Utilities.IO.Check;
+
+namespace Melmedex.SolverManager.ServerLib
+{
+    /// <summary>
+    /// An initial condition read as a boundary condition, with an optional reference coordinate
+    /// system.
+    /// </summary>
+    public class SMIC : SMBC
+    {
+        SMCSys coordinateSystem;
+
+        String _name = "";
+        double[] _value = new double[3];
+        public SMIC(SMCAERep caerep, Melmedex.Common.Interop.CAERepObjects.ICAEReferenceManager mgr)
+            : base(caerep, mgr)
+        {
+
+        }
+
+        override public int Read(Melmedex.Common.Interop.CAERepObjects.ICAEObject obj)
+        {
+            base.Read(obj);
+            uint cs = 0;
+            GetValue(obj, "RefCoordSysId", ref cs);
+            // Id 0 means no reference system, and CoordinateSystem stays null.
+            if (cs != 0)
+            {
+                // Uses an already read system if the id is known; otherwise it is read here from
+                // the database and not added to CoordinateSystems.
+                if (CAERep.CoordinateSystems.ContainsKey(cs))
+                {
+                    coordinateSystem = CAERep.CoordinateSystems[cs];
+                }
+                else
+                {
+                    ICAEDatabase db = obj.getDatabase();
+                    ICAEFactory f = db.getFactory();
+                    ICAEIdentity ident = f.createCAEIdentity("CoordinateSystemRep", "CoordinateSystemRep", cs);
+                    ICAEObject caesys = obj.getObjectById(ident);
+                    if (caesys != null)
+                    {
+                        coordinateSystem = new SMCSys(CAERep, RefMgr);
+                        coordinateSystem.Read(caesys);
+                    }
+
+                }
+            }
+            // Only the sign of the stored values is flipped; Read does not fill _value, so a fresh
+            // object gives zeros.
+            _value[0] = -_value[0];
+            _value[1] = -_value[1];
+            _value[2] = -_value[2];
+            return 0;
+        }
+
+        public double[] Value { get { return _value; } }
+        public SMCSys CoordinateSystem { get { return coordinateSystem; } }
+
+    }
+
+
+}

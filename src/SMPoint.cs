@@ -1,0 +1,75 @@
+using Melmedex.Common.Interop.MelvirenCommonObjects;
+using Melmedex.Common.Interop.MelvirenCoreObjects;
+using Melmedex.Common.Interop.DSGeometry;
+using Melmedex.Common.Interop.CAERepObjects;
+using Melmedex.Common.Interop.DSMathObjects;
+using Melmedex.Common.Interop.MechanicalMeshData;
+using Melmedex.Common.Interop.CAEMeshObjects;
+using Melmedex.Common.Interop.DSTopologyClipboard;
+using Melmedex.Common.Interop.TabularDataModel;
+using Melmedex.Common.Interop.VBSystem;
+using Melmedex.Common.Interop.DSPartMgr;
+using Melmedex.Applications.EDAWrapper.Server;
+
+
+namespace Melmedex.SolverManager.ServerLib
+{
+    public class SMPoint : SMObject
+    {
+        private int[] _scoping;
+        private double[] _origin = new double[3];
+        private SMCSys _csys;
+        private uint _dofMask;
+        private uint[] _refs;
+        private uint _csysId;
+
+        public SMPoint(SMCAERep caerep, ICAEReferenceManager mgr)
+            : base(caerep, mgr)
+        {
+        }
+
+        public override int Read(ICAEObject obj)
+        {
+            base.Read(obj);
+            GetValue<int>(obj, "Scoping", ref _scoping);
+            GetValue<double>(obj, "Location", ref _origin);
+            GetValue<uint>(obj, "RefCoordSysId", ref _csysId);
+            GetValue<uint>(obj, "DOFMask", ref _dofMask);
+            GetValue<uint>(obj, "PartIds", ref _refs);
+            if (_csysId == 0)
+            {
+                _csys = new SMCSys(CAERep, RefMgr);
+            }
+            else
+            {
+                _csys = CAERep.CoordinateSystems[_csysId];
+            }
+            return 0;
+        }
+
+        public int[] Scoping
+        {
+            get { return _scoping; }
+        }
+
+        public uint CSysId
+        {
+            get { return _csysId; }
+        }
+
+        public double[] Origin
+        {
+            get { return _origin; }
+        }
+
+        public SMCSys CoordinateSystem
+        {
+            get { return this._csys; }
+        }
+
+        public uint[] Reference
+        {
+            get { return this._refs; }
+        }
+    }
+}
