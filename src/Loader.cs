@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Melmedex.Common.Interop.CAERepObjects;
 
 namespace Melmedex.SolverManager.ServerLib
 {

@@ -1,6 +1,5 @@
 namespace Melmedex.SolverManager.ServerLib
 {   
-    using MelvirenStdObjects = Melmedex.Common.Interop.MelvirenStdObjects;
     using MelvirenDSObjects = Melmedex.Common.Interop.DSPartMgr;
 
     using Marshal = System.Runtime.InteropServices.Marshal;
@@ -9,8 +8,6 @@ namespace Melmedex.SolverManager.ServerLib
     using ICAEFactory = Melmedex.Common.Interop.CAERepObjects.ICAEFactory;
     using ICAEVector = Melmedex.Common.Interop.CAERepObjects.ICAEVector;
     using ICAEPropertyValue = Melmedex.Common.Interop.CAERepObjects.ICAEPropertyValue;
-    using ICAEObjectSet = Melmedex.Common.Interop.CAERepObjects.ICAEObjectSet;
-    using ICAEReferenceManager = Melmedex.Common.Interop.CAERepObjects.ICAEReferenceManager;
     using ICAEMessage = Melmedex.Common.Interop.CAERepObjects.ICAEMessage;
     using ICAEIdentity = Melmedex.Common.Interop.CAERepObjects.ICAEIdentity;
 

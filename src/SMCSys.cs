@@ -1,12 +1,8 @@
 using System;
 
-using Melviren.Common.Interop.MelvirenCoreObjects;
-using Melviren.Common.Utilities;
 
-using Melmedex.Common.Interop;
 using Melmedex.Common.Interop.CAERepObjects;
 using Melmedex.SolverManager;
-using Melmedex.Common.Utilities.IO.Check;
 
 namespace Melmedex.SolverManager.ServerLib
 {

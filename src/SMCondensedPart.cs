@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Melviren.Common.Interop.MelvirenCoreObjects;
 using Melmedex.Common.Interop.MelvirenCoreObjects;
-using Melviren.Common.Utilities;
 using Melmedex.Common.Interop.CAERepObjects;
-using Melmedex.Common.Interop;
-using Melmedex.Common.Utilities.IO.Check;
 using System.Xml;
 
 namespace Melmedex.SolverManager.ServerLib

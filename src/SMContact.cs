@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-using Melviren.Common.Interop.MelvirenCoreObjects;
 using Melmedex.Common.Interop.MelvirenCoreObjects;
-using Melviren.Common.Utilities;
 
-using Melmedex.Common.Interop;
 
 
 using Melmedex.Common.Interop.CAERepObjects;

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Melmedex.Common.Interop.MelvirenCoreObjects;
-using Melmedex.Utilities;
 using Melmedex.Common.Interop.CAERepObjects;
 
 #endregion Using directives

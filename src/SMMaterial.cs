@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Melmedex.Common.Interop;
 using Melmedex.Core.Units;
 using Melviren.TabularData;
 using Melmedex.Common.Interop.MelvirenCoreObjects;

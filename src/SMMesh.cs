@@ -3,7 +3,6 @@
 using System;
 using Melmedex.SolverManager.ServerLib;
 using Melmedex.Common.Interop.MelvirenStdObjects;
-using Melmedex.Utilities;
 using Melmedex.Common.Interop.CAERepObjects;
 
 #endregion Using directives

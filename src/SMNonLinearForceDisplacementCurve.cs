@@ -1,10 +1,4 @@
 using System;
-using Melviren.Common.Interop.MelvirenCoreObjects;
-using Melmedex.Common.Interop.MelvirenCoreObjects;
-using Melviren.Common.Utilities;
-using Melmedex.Common.Interop.CAERepObjects;
-using Melmedex.Common.Interop;
-using Melmedex.Common.Utilities.IO.Check;
 
 namespace Melmedex.SolverManager.ServerLib
 {

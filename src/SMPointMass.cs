@@ -1,15 +1,5 @@
-using Melmedex.Common.Interop.MelvirenCommonObjects;
 using Melmedex.Common.Interop.MelvirenCoreObjects;
-using Melmedex.Common.Interop.DSGeometry;
 using Melmedex.Common.Interop.CAERepObjects;
-using Melmedex.Common.Interop.DSMathObjects;
-using Melmedex.Common.Interop.MechanicalMeshData;
-using Melmedex.Common.Interop.CAEMeshObjects;
-using Melmedex.Common.Interop.DSTopologyClipboard;
-using Melmedex.Common.Interop.TabularDataModel;
-using Melmedex.Common.Interop.VBSystem;
-using Melmedex.Common.Interop.DSPartMgr;
-using Melmedex.Applications.EDAWrapper.Server;
 
 
 namespace Melmedex.SolverManager.ServerLib

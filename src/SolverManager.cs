@@ -11,7 +11,6 @@ using System.Globalization;
 using System.Runtime.Remoting.Lifetime;
 using System.IO;
 using System.Threading;
-using Melmedex.Rsm.Client;
 using System.Linq;
 using Melmedex.Rsm.Client.Core.Data.Runtime;
 using Melmedex.JobManager.Data;

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Melmedex.JobManager;
-using Melviren.Common.Utilities;
-using Melmedex.JobMgrAdapter;
 using System.Collections;
-using Melmedex.Rsm.Client.Unmanaged;
 
 namespace Melmedex.SolverManager.ServerLib
 {

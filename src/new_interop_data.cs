@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Melmedex.Common.Interop;
 using Melmedex.Common.Interop.CAERepObjects;
 
 namespace Melmedex.SolverManager.ServerLib
