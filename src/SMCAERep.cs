@@ -151,16 +151,16 @@ namespace Melmedex.SolverManager.ServerLib
             // This runs without a null check, so it assumes _caeRepXMLOut was never cleared. A
             // second call to Release gets here only if the collection fields are still non-null,
             // because the Clear calls above would throw first.
-            Marshal.ReleaseComObject(_caeRepXMLOut);
+            if (Marshal.IsComObject(_caeRepXMLOut)) Marshal.ReleaseComObject(_caeRepXMLOut);
             
             if (_pm != null)
             {
-                Marshal.ReleaseComObject(_pm);
+                if (Marshal.IsComObject(_pm)) Marshal.ReleaseComObject(_pm);
             }
 
             if (RefMgr != null)
             {
-                Marshal.ReleaseComObject(RefMgr);
+                if (Marshal.IsComObject(RefMgr)) Marshal.ReleaseComObject(RefMgr);
             }
 
             // These are set to null after release so a later call cannot hand an already released
@@ -190,8 +190,8 @@ namespace Melmedex.SolverManager.ServerLib
 
                 // Release allocated managed objects
 
-                Marshal.ReleaseComObject(caeRep);
-                Marshal.ReleaseComObject(caeDB);
+                if (Marshal.IsComObject(caeRep)) Marshal.ReleaseComObject(caeRep);
+                if (Marshal.IsComObject(caeDB)) Marshal.ReleaseComObject(caeDB);
 
                 caeRep = null;
                 caeDB = null;
@@ -218,7 +218,7 @@ namespace Melmedex.SolverManager.ServerLib
                 ICAEPropertyValue ipv = caeRep.getProperty("InProcess");
                 ipv.Value = inProcess;
                 caeRep.setProperty("InProcess", ipv);
-                Marshal.ReleaseComObject(ipv);
+                if (Marshal.IsComObject(ipv)) Marshal.ReleaseComObject(ipv);
 
                 GetValue<String>(caeRep, "LicenseServer", ref licenseServer);
                 GetValue<String>(caeRep, "CapabilityId", ref capabilityId);

@@ -1,18 +1,56 @@
-// Stand-in for the CAE host's CAERep COM object model: managed objects over the stand-in's
-// own XML model file (see README).
+// Stand-in for the CAE host's CAERep COM object model: the database that reads (resume) and
+// writes (save) the stand-in's XML model file (format in the README).
 using System;
+using System.IO;
+using System.Xml;
 
 namespace Melmedex.Common.Interop.CAERepObjects
 {
     public class CAEDatabase : ICAEDatabase
     {
-        public uint NextId { get { throw new NotSupportedException("[caerep] is not resolved yet"); } }
-        public void resume(string path) { throw new NotSupportedException("[caerep] is not resolved yet"); }
-        public void save(string path) { throw new NotSupportedException("[caerep] is not resolved yet"); }
-        public ICAEObject getCAERep() { throw new NotSupportedException("[caerep] is not resolved yet"); }
-        public ICAEObject getObject(ICAEIdentity identity) { throw new NotSupportedException("[caerep] is not resolved yet"); }
-        public ICAEFactory getFactory() { throw new NotSupportedException("[caerep] is not resolved yet"); }
-        public string getDirectory() { throw new NotSupportedException("[caerep] is not resolved yet"); }
+        uint lastId;
+        CAEObject root;
+        string directory;
+
+        /// <summary>A fresh id on each read.</summary>
+        public uint NextId
+        {
+            get { return ++lastId; }
+        }
+
+        public void resume(string path)
+        {
+            XmlDocument document = new XmlDocument();
+            document.Load(path);
+            directory = Path.GetDirectoryName(Path.GetFullPath(path));
+            root = new CAEObject(this, document.DocumentElement);
+        }
+
+        public void save(string path)
+        {
+            throw new NotSupportedException("[caerep] is not resolved yet");
+        }
+
+        public ICAEObject getCAERep()
+        {
+            return root;
+        }
+
+        public ICAEObject getObject(ICAEIdentity identity)
+        {
+            CAEIdentity wanted = (CAEIdentity)identity;
+            return wanted.TypeName == root.TypeName && wanted.Id == root.Id ? root : root.getObjectById(identity);
+        }
+
+        public ICAEFactory getFactory()
+        {
+            throw new NotSupportedException("[caerep] is not resolved yet");
+        }
+
+        public string getDirectory()
+        {
+            return directory;
+        }
     }
 
     public class CAEReferenceManager : ICAEReferenceManager

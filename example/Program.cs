@@ -1,0 +1,9 @@
+namespace Melmedex.SolverManager.Example
+{
+    static class Program
+    {
+        static void Main(string[] args)
+        {
+        }
+    }
+}

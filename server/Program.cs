@@ -1,0 +1,9 @@
+namespace Melmedex.SolverManager.Server
+{
+    static class Program
+    {
+        static void Main()
+        {
+        }
+    }
+}
