@@ -186,7 +186,8 @@ namespace Melmedex.SolverManager.ServerLib
                 ICAEObject caeRep = caeDB.getCAERep();
                 // This passes false for inProcess. The flag is written back into the model's
                 // "InProcess" property before any section is loaded.
-                Read(caeRep, false);
+                if (Read(caeRep, false) != 0)
+                    return -1;
 
                 // Release allocated managed objects
 

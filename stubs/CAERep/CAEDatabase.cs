@@ -1,6 +1,5 @@
 // Stand-in for the CAE host's CAERep COM object model: the database that reads (resume) and
-// writes (save) the stand-in's XML model file (format in the README).
-using System;
+// writes (save) the stand-in's XML model file (format in the README), and its factory.
 using System.IO;
 using System.Xml;
 
@@ -11,6 +10,12 @@ namespace Melmedex.Common.Interop.CAERepObjects
         uint lastId;
         CAEObject root;
         string directory;
+
+        /// <summary>Starts with an empty root object, CAERep.</summary>
+        public CAEDatabase()
+        {
+            root = new CAEObject(this, new CAEIdentity("CAERep", "CAERep", 0));
+        }
 
         /// <summary>A fresh id on each read.</summary>
         public uint NextId
@@ -28,7 +33,9 @@ namespace Melmedex.Common.Interop.CAERepObjects
 
         public void save(string path)
         {
-            throw new NotSupportedException("[caerep] is not resolved yet");
+            XmlDocument document = new XmlDocument();
+            document.AppendChild(root.Write(document, true));
+            document.Save(path);
         }
 
         public ICAEObject getCAERep()
@@ -44,7 +51,7 @@ namespace Melmedex.Common.Interop.CAERepObjects
 
         public ICAEFactory getFactory()
         {
-            throw new NotSupportedException("[caerep] is not resolved yet");
+            return new CAEFactory(this);
         }
 
         public string getDirectory()
@@ -53,10 +60,40 @@ namespace Melmedex.Common.Interop.CAERepObjects
         }
     }
 
-    public class CAEReferenceManager : ICAEReferenceManager
+    public class CAEFactory : ICAEFactory
     {
-        public ICAEScoping Scope(string scopeName) { throw new NotSupportedException("[caerep] is not resolved yet"); }
-        public void Consume(ICAEObject caeRep) { throw new NotSupportedException("[caerep] is not resolved yet"); }
-        public void Clear() { throw new NotSupportedException("[caerep] is not resolved yet"); }
+        readonly CAEDatabase database;
+
+        internal CAEFactory(CAEDatabase database)
+        {
+            this.database = database;
+        }
+
+        public ICAEIdentity createCAEIdentity(string typeName, string name, uint id)
+        {
+            return new CAEIdentity(typeName, name, id);
+        }
+
+        /// <summary>A new object without parent; a Message object is an ICAEMessage.</summary>
+        public ICAEObject createCAEObject(ICAEIdentity identity)
+        {
+            CAEIdentity wanted = (CAEIdentity)identity;
+            return wanted.TypeName == "Message" ? new CAEMessage(database, wanted) : new CAEObject(database, wanted);
+        }
+
+        public ICAEVector createCAEVector()
+        {
+            return new CAEVector();
+        }
+
+        public ICAEPropertyValue createCAEPropertyValueByVector(ICAEVector vector)
+        {
+            return new CAEPropertyValue(vector, "", "");
+        }
+
+        public ICAEPropertyValue createCAEPropertyValueByDouble(double value, string quantity, string unit)
+        {
+            return new CAEPropertyValue(value, quantity, unit);
+        }
     }
 }

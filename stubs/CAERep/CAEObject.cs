@@ -1,6 +1,6 @@
 // Stand-in for the CAE host's CAERep COM object model: a model object read from the stand-in's
-// XML model file (format in the README), with its properties, external objects and children.
-using System;
+// XML model file (format in the README) with its properties, external objects (XML text) and
+// children, and the message object of the error output.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
@@ -13,6 +13,7 @@ namespace Melmedex.Common.Interop.CAERepObjects
         readonly Dictionary<string, ICAEPropertyValue> properties = new Dictionary<string, ICAEPropertyValue>();
         readonly List<string> propertyNames = new List<string>();
         readonly List<ICAEObject> children = new List<ICAEObject>();
+        readonly Dictionary<string, CAEExternalObject> externals = new Dictionary<string, CAEExternalObject>();
 
         /// <summary>Creates the object of an identity.</summary>
         internal CAEObject(CAEDatabase database, CAEIdentity identity)
@@ -40,10 +41,12 @@ namespace Melmedex.Common.Interop.CAERepObjects
                     addProperty(child.GetAttribute("name"), CAEPropertyValue.Read(child));
                 else if (child.Name == "Object")
                     children.Add(Create(database, child));
+                else if (child.Name == "External")
+                    externals[child.GetAttribute("name")] = new CAEExternalObject(child.InnerXml.Trim());
             }
         }
 
-        /// <summary>Creates the object that the element's type and kind call for.</summary>
+        /// <summary>Creates the object that the element's type and kind (attribute bc) call for.</summary>
         internal static CAEObject Create(CAEDatabase database, XmlElement element)
         {
             switch (element.GetAttribute("type")) {
@@ -53,9 +56,52 @@ namespace Melmedex.Common.Interop.CAERepObjects
                     return new CAEMeshRep(database, element);
                 case "MaterialLibraryRep":
                     return new CAEMaterialLibraryRep(database, element);
+                case "Table":
+                    return new CAETable(database, element);
+            }
+            switch (element.GetAttribute("bc")) {
+                case "scalar":
+                    return new CAEBCScalar(database, element);
+                case "vector":
+                    return new CAEBCVector(database, element);
+                case "constraints":
+                    return new CAEBCConstraints(database, element);
                 default:
                     return new CAEObject(database, element);
             }
+        }
+
+        /// <summary>Writes the object in the format that the constructor reads; attributes and
+        /// elements of its own element that this class does not read are copied as they are.</summary>
+        internal XmlElement Write(XmlDocument document, bool isRoot)
+        {
+            XmlElement element = document.CreateElement(isRoot ? TypeName : "Object");
+            if (Element != null) {
+                foreach (XmlAttribute attribute in Element.Attributes)
+                    element.SetAttribute(attribute.Name, attribute.Value);
+            }
+            if (!isRoot)
+                element.SetAttribute("type", TypeName);
+            element.SetAttribute("name", Name);
+            element.SetAttribute("id", Id.ToString(CultureInfo.InvariantCulture));
+            foreach (string name in propertyNames) {
+                XmlElement property = (XmlElement)element.AppendChild(document.CreateElement("Property"));
+                property.SetAttribute("name", name);
+                ((CAEPropertyValue)properties[name]).Write(property);
+            }
+            foreach (KeyValuePair<string, CAEExternalObject> external in externals) {
+                XmlElement child = (XmlElement)element.AppendChild(document.CreateElement("External"));
+                child.SetAttribute("name", external.Key);
+                child.InnerXml = external.Value.XML;
+            }
+            foreach (ICAEObject child in children)
+                element.AppendChild(((CAEObject)child).Write(document, false));
+            if (Element != null) {
+                foreach (XmlNode node in Element.ChildNodes)
+                    if (node is XmlElement && node.Name != "Property" && node.Name != "Object" && node.Name != "External")
+                        element.AppendChild(document.ImportNode(node, true));
+            }
+            return element;
         }
 
         /// <summary>The element the object was read from (null for a created object).</summary>
@@ -95,9 +141,15 @@ namespace Melmedex.Common.Interop.CAERepObjects
             setProperty(name, value);
         }
 
+        /// <summary>The properties of the object with the identity: this one or one below it.</summary>
         public ICAEPropertyMap getProperties(ICAEIdentity identity)
         {
-            throw new NotSupportedException("[caerep] is not resolved yet");
+            CAEIdentity wanted = (CAEIdentity)identity;
+            CAEObject owner = wanted.TypeName == TypeName && wanted.Id == Id ? this : (CAEObject)getObjectById(identity);
+            CAEPropertyMap map = new CAEPropertyMap();
+            foreach (string name in owner.propertyNames)
+                map.Add(name, owner.getProperty(name));
+            return map;
         }
 
         public ICAEObject getChild(string typeName, string name)
@@ -171,17 +223,47 @@ namespace Melmedex.Common.Interop.CAERepObjects
 
         public bool hasExternalObject(string name)
         {
-            throw new NotSupportedException("[caerep] is not resolved yet");
+            return externals.ContainsKey(name);
         }
 
         public ICAEExternalObject getExternalObject(string name)
         {
-            throw new NotSupportedException("[caerep] is not resolved yet");
+            CAEExternalObject external;
+            return externals.TryGetValue(name, out external) ? external : null;
         }
 
         public void addChild(ICAEObject child)
         {
             children.Add(child);
+        }
+    }
+
+    /// <summary>An external object: a piece of XML kept as text.</summary>
+    public class CAEExternalObject : ICAEExternalObject
+    {
+        internal CAEExternalObject(string xml)
+        {
+            XML = xml;
+        }
+
+        public string XML { get; private set; }
+    }
+
+    /// <summary>A message of the error output: its type and text are the properties Type and Message.</summary>
+    public class CAEMessage : CAEObject, ICAEMessage
+    {
+        internal CAEMessage(CAEDatabase database, CAEIdentity identity) : base(database, identity)
+        {
+        }
+
+        public string Type
+        {
+            set { setProperty("Type", new CAEPropertyValue(value, "", "")); }
+        }
+
+        public string Message
+        {
+            set { setProperty("Message", new CAEPropertyValue(value, "", "")); }
         }
     }
 }

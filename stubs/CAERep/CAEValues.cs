@@ -1,5 +1,5 @@
-// Stand-in for the CAE host's CAERep COM object model: identities, 1-based vectors and property
-// values of the stand-in's model file.
+// Stand-in for the CAE host's CAERep COM object model: identities, 1-based vectors, property
+// values and property maps of the stand-in's model file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -84,6 +84,45 @@ namespace Melmedex.Common.Interop.CAERepObjects
             return new CAEPropertyValue(value, element.GetAttribute("quantity"), element.GetAttribute("unit"));
         }
 
+        /// <summary>Writes the value into a Property element in the format that Read reads.</summary>
+        internal void Write(XmlElement element)
+        {
+            ICAEVector vector = ValueByVector;
+            if (vector == null) {
+                element.SetAttribute("type", TypeOf(Value));
+                element.InnerText = Format(Value);
+            }
+            else {
+                element.SetAttribute("type", (vector.Count == 0 ? "string" : TypeOf(vector[1])) + "[]");
+                for (uint i = 1; i <= vector.Count; i++)
+                    element.AppendChild(element.OwnerDocument.CreateElement("Item")).InnerText = Format(vector[i]);
+            }
+            if (!string.IsNullOrEmpty(Quantity))
+                element.SetAttribute("quantity", Quantity);
+            if (!string.IsNullOrEmpty(Unit))
+                element.SetAttribute("unit", Unit);
+        }
+
+        static string TypeOf(object value)
+        {
+            if (value is double)
+                return "double";
+            if (value is int)
+                return "int";
+            if (value is uint)
+                return "uint";
+            return value is bool ? "bool" : "string";
+        }
+
+        static string Format(object value)
+        {
+            if (value is double)
+                return XmlConvert.ToString((double)value);
+            if (value is bool)
+                return XmlConvert.ToString((bool)value);
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
         internal static object Parse(string type, string text)
         {
             switch (type) {
@@ -101,6 +140,30 @@ namespace Melmedex.Common.Interop.CAERepObjects
                 default:
                     throw new FormatException("Unknown property type: " + type);
             }
+        }
+    }
+
+    /// <summary>The properties of an object by name (1-based).</summary>
+    public class CAEPropertyMap : ICAEPropertyMap
+    {
+        readonly List<string> names = new List<string>();
+        readonly List<ICAEPropertyValue> values = new List<ICAEPropertyValue>();
+
+        internal void Add(string name, ICAEPropertyValue value)
+        {
+            names.Add(name);
+            values.Add(value);
+        }
+
+        public uint Count
+        {
+            get { return (uint)names.Count; }
+        }
+
+        public void getItem(uint index, ref string name, ref object value)
+        {
+            name = names[(int)index - 1];
+            value = values[(int)index - 1];
         }
     }
 }
