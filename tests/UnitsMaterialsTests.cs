@@ -15,7 +15,7 @@ namespace Melmedex.SolverManager.Tests
         const string Model = @"<CAERep>
   <Property name='InProcess' type='bool'>false</Property>
   <Object type='SolverRep' name='Solver'><Property name='SolverUnits'>6</Property></Object>
-  <Object type='MeshRep' name='MeshRep'/>
+  <Object type='MeshRep' name='MeshRep'/><Object type='GeometryRep' name='GeometryRep'/>
   <Object type='MaterialLibraryRep' name='MaterialLibraryRep'>
     <Material name='Steel'>
       <PropertyData name='Density'><Sheet name='Isotropic'><Variable name='Density' unit='kg m^-3'>7850</Variable></Sheet></PropertyData>
