@@ -176,7 +176,7 @@ namespace Melmedex.Common.Interop.CAERepObjects
 
         internal MeshElements(List<MeshElementItem> elements)
         {
-            this.elements = new List<MeshElementItem>(elements);
+            this.elements = elements;
         }
     }
 }
