@@ -4,7 +4,7 @@ namespace Melmedex.JobMgrAdapter
 {
     public static class JobMgrAdapterUtilities
     {
-        /// <summary>Creates the process-wide job manager if it does not exist yet.</summary>
+        /// <summary>Creates the process-wide job manager (and its jobs folder) if it does not exist yet.</summary>
         public static void InitializeRemoteServiceManager()
         {
             Melmedex.JobManager.JobManager.Instance.GetType();

@@ -1,7 +1,8 @@
 // Stand-in for the remote solve manager's client library (Melmedex.Rsm.Client.*): job ids and
-// their XML form.
-using System;
+// their XML form, <JobIds><JobId>id</JobId>...</JobIds>.
 using System.Collections.ObjectModel;
+using System.Linq;
+using System.Xml.Linq;
 using Melmedex.Rsm.Client.Core.Data.Runtime;
 
 namespace Melmedex.Rsm.Client.Core.Data.Runtime
@@ -23,7 +24,31 @@ namespace Melmedex.Rsm.Client.Core
     {
         public static IInteraction CreateAuto()
         {
-            throw new NotSupportedException("[jobs] is not resolved yet");
+            return new Interaction();
+        }
+
+        class Interaction : IInteraction
+        {
+            public IPersistableId ParseId(string id)
+            {
+                return new PersistableId(id);
+            }
+        }
+
+        /// <summary>A job id; ToString gives the id.</summary>
+        class PersistableId : IPersistableId
+        {
+            readonly string id;
+
+            public PersistableId(string id)
+            {
+                this.id = id;
+            }
+
+            public override string ToString()
+            {
+                return id;
+            }
         }
     }
 }
@@ -34,12 +59,12 @@ namespace Melmedex.Rsm.Client.Unmanaged
     {
         public static string CreateSerializedUnmanagedJobId(ReadOnlyCollection<IPersistableId> ids)
         {
-            throw new NotSupportedException("[jobs] is not resolved yet");
+            return new XElement("JobIds", ids.Select(id => new XElement("JobId", id.ToString()))).ToString();
         }
 
         public static ReadOnlyCollection<string> ExtractPersistableIds(string xml)
         {
-            throw new NotSupportedException("[jobs] is not resolved yet");
+            return XElement.Parse(xml).Elements("JobId").Select(e => e.Value).ToList().AsReadOnly();
         }
     }
 }
