@@ -51,11 +51,12 @@ namespace Melmedex.SolverManager.StandInSolver
                 new Dictionary<string, string> { { GenericCommands.LinuxPlatform64, args }, { GenericCommands.WindowsPlatform64, args } },
                 null, 1, null);
 
+            // File names are relative to SolverDir; the lists are refilled on every load.
             InputFiles.Clear();
-            InputFiles.Add(FileInfo(inputFile));
-            InputFiles.Add(FileInfo(commandFile));
+            InputFiles.Add(new JobFileInfo(InputFileName));
+            InputFiles.Add(new JobFileInfo(CommandFileName));
             OutputFiles.Clear();
-            OutputFiles.Add(FileInfo(Path.Combine(SolverDir, ResultFileName)));
+            OutputFiles.Add(new JobFileInfo(ResultFileName));
             TemplateFile = CommandFileName;
         }
 
@@ -90,10 +91,6 @@ namespace Melmedex.SolverManager.StandInSolver
             if (caeRep.StepEndTimes != null)
                 w.WriteLine("steps {0}", string.Join(" ", Array.ConvertAll(caeRep.StepEndTimes, t => t.ToString("R", CultureInfo.InvariantCulture))));
             return w.ToString();
-        }
-
-        static JobFileInfo FileInfo(string path) {
-            return new JobFileInfo();
         }
     }
 
