@@ -57,8 +57,9 @@ namespace Melmedex.SolverManager.Example
                     manager.Load(Next(args), Next(args));
                     return "loaded";
                 case "couple":
-                    manager.LoadSolver(Next(args), new object() /*PLUGIN*/, Next(args));
-                    return "coupled";
+                    StandInSolver.InProcessSolver solver = new StandInSolver.InProcessSolver();
+                    manager.LoadSolver(Next(args), solver, Next(args));
+                    return "coupled, the solver holds the model with " + solver.Model.Parts.Count + " part(s)";
                 case "run":
                     return jobs = manager.Run(false, null, Optional(args));
                 case "run-portal":
@@ -79,10 +80,10 @@ namespace Melmedex.SolverManager.Example
                     return "downloaded";
                 case "properties":
                     List<string> properties = new List<string>();
-                    string category = Next(args), solver = Next(args);
+                    string category = Next(args), solverName = Next(args);
                     SolverPhysics physics = (SolverPhysics)Enum.Parse(typeof(SolverPhysics), Next(args), true);
                     SolverDomain analysis = (SolverDomain)Enum.Parse(typeof(SolverDomain), Next(args), true);
-                    foreach (MetaProperty property in manager.GetSupportedProperties(category, solver, physics, analysis))
+                    foreach (MetaProperty property in manager.GetSupportedProperties(category, solverName, physics, analysis))
                         properties.Add(property.Category + "/" + property.Name);
                     return string.Join(", ", properties);
                 case "inventory":
