@@ -45,8 +45,7 @@ namespace Melmedex.Common.Interop.CAERepObjects
 
         public ICAEObject getObject(ICAEIdentity identity)
         {
-            CAEIdentity wanted = (CAEIdentity)identity;
-            return wanted.TypeName == root.TypeName && wanted.Id == root.Id ? root : root.getObjectById(identity);
+            return root.SelfOrBelow(identity);
         }
 
         public ICAEFactory getFactory()

@@ -144,12 +144,18 @@ namespace Melmedex.Common.Interop.CAERepObjects
         /// <summary>The properties of the object with the identity: this one or one below it.</summary>
         public ICAEPropertyMap getProperties(ICAEIdentity identity)
         {
-            CAEIdentity wanted = (CAEIdentity)identity;
-            CAEObject owner = wanted.TypeName == TypeName && wanted.Id == Id ? this : (CAEObject)getObjectById(identity);
+            CAEObject owner = (CAEObject)SelfOrBelow(identity);
             CAEPropertyMap map = new CAEPropertyMap();
             foreach (string name in owner.propertyNames)
                 map.Add(name, owner.getProperty(name));
             return map;
+        }
+
+        /// <summary>This object when it has the identity, else the one below it that has it.</summary>
+        internal ICAEObject SelfOrBelow(ICAEIdentity identity)
+        {
+            CAEIdentity wanted = (CAEIdentity)identity;
+            return wanted.TypeName == TypeName && wanted.Id == Id ? this : getObjectById(identity);
         }
 
         public ICAEObject getChild(string typeName, string name)

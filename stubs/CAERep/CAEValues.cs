@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
+using Melmedex.Common.Interop.MelvirenCoreObjects;
 
 namespace Melmedex.Common.Interop.CAERepObjects
 {
@@ -21,8 +22,8 @@ namespace Melmedex.Common.Interop.CAERepObjects
         internal uint Id { get; private set; }
     }
 
-    /// <summary>A 1-based vector.</summary>
-    public class CAEVector : ICAEVector
+    /// <summary>A 1-based vector, also the host's 1-based string collection.</summary>
+    public class CAEVector : ICAEVector, IMelvirenBSTRColl
     {
         readonly List<object> items = new List<object>();
 

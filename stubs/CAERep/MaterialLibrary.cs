@@ -1,7 +1,6 @@
 // Stand-in for the CAE host's material library (CAERep object model, Melviren.TabularData):
 // materials with their property sheets, read from the stand-in's model file.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
@@ -30,7 +29,10 @@ namespace Melmedex.Common.Interop.CAERepObjects
 
         public IMelvirenBSTRColl GetMaterialNames()
         {
-            return new BSTRColl(materialNames);
+            CAEVector names = new CAEVector();
+            foreach (string name in materialNames)
+                names.add(name);
+            return names;
         }
 
         /// <summary>The property's ITabularData, null when the material has no such property.</summary>
@@ -38,27 +40,6 @@ namespace Melmedex.Common.Interop.CAERepObjects
         {
             MaterialTable table;
             return tables.TryGetValue(material + "\n" + property, out table) ? table : null;
-        }
-
-        /// <summary>A 1-based collection of strings.</summary>
-        class BSTRColl : IMelvirenBSTRColl
-        {
-            readonly List<string> items;
-
-            internal BSTRColl(List<string> items)
-            {
-                this.items = items;
-            }
-
-            public uint Count
-            {
-                get { return (uint)items.Count; }
-            }
-
-            public object this[uint index]
-            {
-                get { return items[(int)index - 1]; }
-            }
         }
 
         /// <summary>The sheets of one material property.</summary>
@@ -74,17 +55,17 @@ namespace Melmedex.Common.Interop.CAERepObjects
 
             public ISheetInfoIter GetSheetInfoIter()
             {
-                return new Iterator(sheets);
+                return new CAEEnumerator(sheets);
             }
 
             public IVariableInfoIter GetVariableInfoIter(ISheetInfo sheet)
             {
-                return new Iterator(((MaterialSheet)sheet).Variables);
+                return new CAEEnumerator(((MaterialSheet)sheet).Variables);
             }
 
             public IVariableDataIter GetVariableDataIter(ISheetInfo sheet, IVariableInfo variable)
             {
-                return new Iterator(((MaterialVariable)variable).Values);
+                return new CAEEnumerator(((MaterialVariable)variable).Values);
             }
         }
 
@@ -115,40 +96,6 @@ namespace Melmedex.Common.Interop.CAERepObjects
 
             public string Name { get; private set; }
             internal List<Quantity> Values { get; private set; }
-        }
-
-        /// <summary>Steps through sheets, variables or values (MoveNext before Current).</summary>
-        class Iterator : ISheetInfoIter, IVariableInfoIter, IVariableDataIter
-        {
-            readonly IList items;
-            int index = -1;
-
-            internal Iterator(IList items)
-            {
-                this.items = items;
-            }
-
-            public bool MoveNext()
-            {
-                if (index < items.Count)
-                    index++;
-                return index < items.Count;
-            }
-
-            public object Current
-            {
-                get { return items[index]; }
-            }
-
-            ISheetInfo ISheetInfoIter.Current
-            {
-                get { return (ISheetInfo)Current; }
-            }
-
-            IVariableInfo IVariableInfoIter.Current
-            {
-                get { return (IVariableInfo)Current; }
-            }
         }
     }
 }

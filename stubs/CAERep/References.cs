@@ -1,9 +1,11 @@
 // Stand-in for the CAE host's CAERep COM object model: the reference manager and the named
 // scopings of the stand-in's model file (Scoping objects, format in the README) with their part
-// references, faces, nodes and elements.
+// references, faces, nodes and elements; and the list enumerator of the object model.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Melmedex.Common.Interop.MelvirenCoreObjects;
+using Melviren.TabularData;
 
 namespace Melmedex.Common.Interop.CAERepObjects
 {
@@ -80,12 +82,14 @@ namespace Melmedex.Common.Interop.CAERepObjects
         public int PartId { get; private set; }
     }
 
-    public class CAEEnumerator : IMelvirenEnumerator
+    /// <summary>Steps through a list (MoveNext before Current): part references, and the sheets,
+    /// variables and values of the material library.</summary>
+    public class CAEEnumerator : IMelvirenEnumerator, ISheetInfoIter, IVariableInfoIter, IVariableDataIter
     {
-        readonly List<object> items;
+        readonly IList items;
         int index = -1;
 
-        internal CAEEnumerator(List<object> items)
+        internal CAEEnumerator(IList items)
         {
             this.items = items;
         }
@@ -99,6 +103,16 @@ namespace Melmedex.Common.Interop.CAERepObjects
         public object Current
         {
             get { return index >= 0 && index < items.Count ? items[index] : null; }
+        }
+
+        ISheetInfo ISheetInfoIter.Current
+        {
+            get { return (ISheetInfo)Current; }
+        }
+
+        IVariableInfo IVariableInfoIter.Current
+        {
+            get { return (IVariableInfo)Current; }
         }
     }
 
