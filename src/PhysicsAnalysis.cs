@@ -83,10 +83,9 @@ namespace Melmedex.SolverManager.ServerLib
 
         public override int GetHashCode()
         {
-            // The hash combines exact flag names, so instances that overlap but differ get
-            // different hashes; do not use this type as a dictionary or hash set key.
-            string str = this.physicsType.ToString() + this.analysisType.ToString();
-            return str.GetHashCode();
+            // Equals means overlap, which is not transitive, so every instance hashes alike and a
+            // dictionary keyed by this type finds overlapping pairs through Equals.
+            return 0;
         }
 
         public static bool operator ==(PhysicsAnalysis item1, PhysicsAnalysis item2)

@@ -354,10 +354,11 @@ namespace Melmedex.SolverManager.ServerLib
 				{
 					newValue = value;
 				}
-				// The conversion below always runs, so the result is always a new Quantity in the
-				// target unit.
-				double newValueAmount = Melmedex.Core.Units.UnitsManager.ConvertUnit(value.Value, value.Unit, strUnit, quantityName);
-				newValue = new Quantity(newValueAmount, strUnit);
+				else
+				{
+					double newValueAmount = Melmedex.Core.Units.UnitsManager.ConvertUnit(value.Value, value.Unit, strUnit, quantityName);
+					newValue = new Quantity(newValueAmount, strUnit);
+				}
 			}
 
 			string valueString = FormatDisplayString(newValue.Value);

@@ -35,11 +35,13 @@ namespace Melmedex.SolverManager.ServerLib
         }
 
         /// <summary>
-        /// Leaves the value untouched when the property is absent, so the caller's default stays in
-        /// place.
+        /// Leaves the value untouched when the object is null or the property is absent, so the
+        /// caller's default stays in place.
         /// </summary>
         protected void GetValue<T>(ICAEObject objInterface, string propertyName, ref T value)
         {
+            if (objInterface == null)
+                return;
             var propertyValue = objInterface.getProperty(propertyName);
             if (propertyValue == null)
                 return;
@@ -49,6 +51,8 @@ namespace Melmedex.SolverManager.ServerLib
 
         protected void GetValue<T>(ICAEObject objInterface, string propertyName, ref T[] value)
         {
+            if (objInterface == null)
+                return;
             var propertyValue = objInterface.getProperty(propertyName);
             if (propertyValue == null)
                 return;
@@ -527,8 +531,7 @@ namespace Melmedex.SolverManager.ServerLib
             }
 
             var materialObj = obj.getChild("MaterialRep", "MaterialRep");
-            // Read even when MaterialRep is missing, so it relies on GetValue coping with a null
-            // object.
+            // Read even when MaterialRep is missing: GetValue leaves the name untouched then.
             GetValue<string>(materialObj, "MaterialName", ref _materialName);
 
             for (int i = 0; i < 9; i++)

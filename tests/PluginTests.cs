@@ -135,6 +135,14 @@ namespace Melmedex.SolverManager.Tests
         }
 
         [Fact]
+        public void AnOverlappingPhysicsAndAnalysisPairFindsTheFilterFiles() {
+            Manager manager = new Manager();
+
+            Assert.Equal("InitialTemperature,NumberOfSteps,StepEndTime,AutoTimeStepping",
+                Names(manager.GetSupportedProperties("*", Proxy, SolverPhysics.Thermal, SolverDomain.Transient)));
+        }
+
+        [Fact]
         public void InventoryParsesPhysicsAndAnalysisAndSkipsWhatIsMissing() {
             string dir = TempDir();
             string filter = Path.Combine(dir, "filter.xml");

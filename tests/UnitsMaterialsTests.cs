@@ -112,6 +112,12 @@ namespace Melmedex.SolverManager.Tests
         }
 
         [Fact]
+        public void AValueWithoutUnitOrQuantityIsShownWithoutAUnit()
+        {
+            Assert.Equal("3. ", new TestSettings().Display(new Quantity(3, ""), ""));
+        }
+
+        [Fact]
         public void UnknownUnitsAndUnitSystemsAreErrors()
         {
             Assert.Throws<ArgumentException>(() => ReadMaterials().Data("Copper", "Density", "Isotropic", "", "Density", false));
@@ -154,6 +160,7 @@ namespace Melmedex.SolverManager.Tests
             public double EndTime(int step) { return endTimes[step - 1]; }
             public void EndTime(int step, double val) { endTimes[step - 1] = val; }
 
+            public string Display(Quantity value, string quantityName) { return FormatDisplayString(value, quantityName); }
             public override string GetLocalizedString(string id) { return id; }
             public override bool AllowDisplay(string propertyName) { return true; }
             public override bool AllowEdit(string propertyName) { return true; }

@@ -1,5 +1,7 @@
 // Stand-in for the CAE host's CAERep COM object model: the database that reads (resume) and
 // writes (save) the stand-in's XML model file (format in the README), and its factory.
+using System;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -17,7 +19,7 @@ namespace Melmedex.Common.Interop.CAERepObjects
             root = new CAEObject(this, new CAEIdentity("CAERep", "CAERep", 0));
         }
 
-        /// <summary>A fresh id on each read.</summary>
+        /// <summary>A fresh id on each read, above every object id written in the file.</summary>
         public uint NextId
         {
             get { return ++lastId; }
@@ -28,6 +30,8 @@ namespace Melmedex.Common.Interop.CAERepObjects
             XmlDocument document = new XmlDocument();
             document.Load(path);
             directory = Path.GetDirectoryName(Path.GetFullPath(path));
+            foreach (XmlNode id in document.SelectNodes("/*/@id | //Object/@id"))
+                lastId = Math.Max(lastId, uint.Parse(id.Value, CultureInfo.InvariantCulture));
             root = new CAEObject(this, document.DocumentElement);
         }
 
