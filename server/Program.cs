@@ -20,9 +20,9 @@ namespace Melmedex.SolverManager.Server
         {
             ServerLib.SolverManager.RegisterProcess();
 
-            // The same channel settings as the client's: full type filter level for callbacks.
+            // The same channel settings as the client's: low type filter level.
             BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
-            provider.TypeFilterLevel = TypeFilterLevel.Full;
+            provider.TypeFilterLevel = TypeFilterLevel.Low;
             IDictionary properties = new Hashtable();
             properties["port"] = 0; // A free port.
             properties["bindTo"] = "127.0.0.1";

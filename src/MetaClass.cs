@@ -90,10 +90,10 @@ namespace Melmedex.SolverManager.ServerLib
         }
 
         /// <summary>
-        /// This constructor does not chain to the default one, so Attributes is null, Type is null
-        /// and Priority is 0.
+        /// Chains to the default constructor for the priority, type and attributes.
         /// </summary>
         public MetaProperty(string name)
+            : this()
         {
             _name = name;
         }

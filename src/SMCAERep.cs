@@ -476,13 +476,12 @@ namespace Melmedex.SolverManager.ServerLib
 
         private UInt32 LoadMesh(ICAEObject obj)
         {
-            // readMesh is cast and dereferenced before the null check further down. A model with
-            // no MeshRep therefore throws here, and the whole Read fails.
+            // A model with no MeshRep gets a mesh without an assembly mesh.
             ICAEObject readMesh = obj.getObjectByType("MeshRep");
 
             Melmedex.Common.Interop.CAERepObjects.ICAEMeshRep crMesh = (Melmedex.Common.Interop.CAERepObjects.ICAEMeshRep)readMesh;
 
-            Melmedex.Common.Interop.MelvirenStdObjects.IAssemblyMesh msh = (Melmedex.Common.Interop.MelvirenStdObjects.IAssemblyMesh)crMesh.AssemblyMesh;
+            Melmedex.Common.Interop.MelvirenStdObjects.IAssemblyMesh msh = (crMesh == null) ? null : (Melmedex.Common.Interop.MelvirenStdObjects.IAssemblyMesh)crMesh.AssemblyMesh;
             _mesh = new SMMesh(msh); 
             String meshFileName = "";
             if (readMesh != null)
@@ -490,6 +489,7 @@ namespace Melmedex.SolverManager.ServerLib
                 // The mesh database name is read from the "AssemblyMesh" property as a string.
                 // This is separate from the AssemblyMesh COM object handed to SMMesh.
                 GetValue<String>(readMesh, "AssemblyMesh", ref meshFileName);
+                _meshFileName = meshFileName;
                 if (_mesh != null)
                 {
                     _mesh.MeshDBName = meshFileName;

@@ -47,9 +47,9 @@ namespace Melmedex.SolverManager.ServerLib
             }
             GetValue(obj, "Scoping", ref refs);
             // Only the first scoping reference is resolved; further entries are ignored.
-            IMelvirenEnumerable ids = RefMgr.Scope(refs[0].ToString()) as IMelvirenEnumerable;
-            // If the scope does not resolve to an enumerable, PartIds stays null rather than
-            // empty, so callers must check for null.
+            IMelvirenEnumerable ids = (refs != null && refs.Length > 0) ? RefMgr.Scope(refs[0].ToString()) as IMelvirenEnumerable : null;
+            // Without a scoping reference, or if the scope does not resolve to an enumerable,
+            // PartIds stays null rather than empty, so callers must check for null.
             if (ids != null)
             {
                 IMelvirenEnumerator en = ids.GetEnumerator();

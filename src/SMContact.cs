@@ -61,21 +61,22 @@ namespace Melmedex.SolverManager.ServerLib
                 while (until.MoveNext())
                 {
                     ICAEReference c1 = (ICAEReference)until.Current;
-                    // A scope name is added once per reference it yields, so the same name can
-                    // appear many times in a scope list.
                     if (i == 1)
                     {
                         _contact.Add(c1);
-                        _contactScope.Add(refName);
 
                     }
                     else if (i == 2)
                     {
                         _target.Add(c1);
-                        _targetScope.Add(refName);
 
                     }
                 }
+                // A scope name is added once, however many references it yields.
+                if (i == 1)
+                    _contactScope.Add(refName);
+                else if (i == 2)
+                    _targetScope.Add(refName);
 
 
             }
@@ -142,8 +143,7 @@ namespace Melmedex.SolverManager.ServerLib
             get { return _target.AsReadOnly(); }
         }
         /// <summary>
-        /// Faces are looked up again from the scope names on every get, and duplicate names add the
-        /// same faces more than once.
+        /// Faces are looked up again from the scope names on every get.
         /// </summary>
         public ReadOnlyCollection<ICAEFace> ContactFaces
         {

@@ -47,8 +47,15 @@ namespace Melmedex.SolverManager.ServerLib
 
                 }
             }
-            // Only the sign of the stored values is flipped; Read does not fill _value, so a fresh
-            // object gives zeros.
+            // The value is the constant components of the vector BC, with the sign flipped; a
+            // component that is not constant gives zero.
+            ICAEBCVector vector = obj as ICAEBCVector;
+            if (vector != null)
+            {
+                GetValue(vector.getComponentX() as ICAEObject, "Constant", ref _value[0]);
+                GetValue(vector.getComponentY() as ICAEObject, "Constant", ref _value[1]);
+                GetValue(vector.getComponentZ() as ICAEObject, "Constant", ref _value[2]);
+            }
             _value[0] = -_value[0];
             _value[1] = -_value[1];
             _value[2] = -_value[2];

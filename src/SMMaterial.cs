@@ -104,7 +104,7 @@ namespace Melmedex.SolverManager.ServerLib
             ISheetInfoIter tabIter = tabData.GetSheetInfoIter();
 
             // Check all of the data sheet for the given matching name, which is "prop Data"
-            if (tabIter != null && tabIter.MoveNext())
+            while (tabIter != null && tabIter.MoveNext())
             {
                 ISheetInfo tabInfo = tabIter.Current;
 

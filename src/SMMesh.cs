@@ -113,7 +113,11 @@ namespace Melmedex.SolverManager.ServerLib
             }
             // The id is Element Id which corresponds to N in MeshElement(N)
             IElement elem = assemMesh.GetElement(0, (uint)MeshEntityType.mtetMechanicalSurf1, elemReference, 0, (int)MeshElement.Joint);
-            // There is no null check on elem here, unlike GetBodyElementId.
+            // An element that is not found yields -1, as in GetBodyElementId.
+            if (elem == null)
+            {
+                return -1;
+            }
             return (Int32)elem.Id;
         }
 
@@ -133,7 +137,11 @@ namespace Melmedex.SolverManager.ServerLib
             IAssemblyMesh mesh = _mesh;
             IElement elem = mesh.GetElement(0, (uint)MeshEntityType.mtetMechanicalBeam2, elemReference, 0, (int)MeshElement.Default);
 
-            // elem is not checked for null, so an unknown reference throws here.
+            // An unknown reference yields null.
+            if (elem == null)
+            {
+                return null;
+            }
             INodeCollection melvirenNodes = elem.Nodes;
 
             UInt32[] retArr = new UInt32[elem.Nodes.Count];
@@ -183,6 +191,11 @@ namespace Melmedex.SolverManager.ServerLib
             // The element is looked up by id, with the type and reference arguments set to 0.
             IElement elem = assemMesh.GetElement((int)elemId, 0, 0, 0, (int)MeshElement.Joint);
 
+            if (elem == null)
+            {
+                return null;
+            }
+
             Melmedex.Common.Interop.MelvirenStdObjects.INodeCollection melvirenNodes = elem.Nodes;
 
             UInt32[] retArr = new UInt32[elem.Nodes.Count];
@@ -230,7 +243,10 @@ namespace Melmedex.SolverManager.ServerLib
         /// <returns></returns>
         public IBodyMesh GetBodyMesh(int nBodyId)
         {
-            // This has no _mesh null check, unlike the other accessors.
+            if (_mesh == null)
+            {
+                return null;
+            }
             return _mesh.GetBody(nBodyId, 0);
         }
 
@@ -260,7 +276,11 @@ namespace Melmedex.SolverManager.ServerLib
         /// <returns></returns>
         public int GetNoParts()
         {
-            // This throws if _mesh is not set.
+            // A mesh that is not set has no parts.
+            if (_mesh == null)
+            {
+                return 0;
+            }
             int maxParts = _mesh.NumParts;
             return maxParts;
         }

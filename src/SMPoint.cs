@@ -29,9 +29,20 @@ namespace Melmedex.SolverManager.ServerLib
             {
                 _csys = new SMCSys(CAERep, RefMgr);
             }
-            else
+            else if (CAERep.CoordinateSystems.ContainsKey(_csysId))
             {
                 _csys = CAERep.CoordinateSystems[_csysId];
+            }
+            else
+            {
+                // A system that is not read yet is read here from the database, as SMIC does.
+                ICAEIdentity ident = obj.getDatabase().getFactory().createCAEIdentity("CoordinateSystemRep", "CoordinateSystemRep", _csysId);
+                ICAEObject caesys = obj.getObjectById(ident);
+                if (caesys != null)
+                {
+                    _csys = new SMCSys(CAERep, RefMgr);
+                    _csys.Read(caesys);
+                }
             }
             return 0;
         }

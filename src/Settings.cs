@@ -439,19 +439,25 @@ namespace Melmedex.SolverManager.ServerLib
 		public string Save()
 		{
 			// Switches to en-US while writing so that numbers go into the XML with a '.'
-			// separator. The culture is not restored if Save throws.
+			// separator. The culture is restored even if Save throws.
 			CultureInfo currentCulture = Thread.CurrentThread.CurrentCulture;
 			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-us");
 			StringBuilder buffer = new StringBuilder();
-			StringWriter stringWriter = new StringWriter(buffer);
-			XmlTextWriter xmlWriter = new XmlTextWriter(stringWriter);
-			xmlWriter.WriteStartDocument();
-			xmlWriter.WriteStartElement("SolverSettings");
-			Save(xmlWriter);
-			xmlWriter.WriteEndElement();
-			xmlWriter.WriteEndDocument();
-			xmlWriter.Close();
-			Thread.CurrentThread.CurrentCulture = currentCulture;
+			try
+			{
+				StringWriter stringWriter = new StringWriter(buffer);
+				XmlTextWriter xmlWriter = new XmlTextWriter(stringWriter);
+				xmlWriter.WriteStartDocument();
+				xmlWriter.WriteStartElement("SolverSettings");
+				Save(xmlWriter);
+				xmlWriter.WriteEndElement();
+				xmlWriter.WriteEndDocument();
+				xmlWriter.Close();
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = currentCulture;
+			}
 			return buffer.ToString();
 		}
 
@@ -464,21 +470,27 @@ namespace Melmedex.SolverManager.ServerLib
 
 		public void Resume(string xmlString)
 		{
-			// Events stay muted while values are restored. If parsing throws, they stay muted and
-			// the thread culture is left as en-US.
+			// Events stay muted while values are restored. If parsing throws, they are unmuted and
+			// the thread culture is restored all the same.
 			SuppressEventNotification();
 			CultureInfo prevCulture = Thread.CurrentThread.CurrentCulture;
 			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-us");
-			XmlDocument document = new XmlDocument();
-			// With no resolver set, external entities and DTDs are not fetched.
-			document.XmlResolver = null;
-			document.LoadXml(xmlString);
-			// Returns null when there is no SolverSettings root, and that null is passed on to the
-			// overload.
-			XmlNode rootNode = document.SelectSingleNode("SolverSettings");
-			Resume(rootNode);
-			Thread.CurrentThread.CurrentCulture = prevCulture;
-			UnsuppressEventNotification();
+			try
+			{
+				XmlDocument document = new XmlDocument();
+				// With no resolver set, external entities and DTDs are not fetched.
+				document.XmlResolver = null;
+				document.LoadXml(xmlString);
+				// Returns null when there is no SolverSettings root, and that null is passed on to the
+				// overload.
+				XmlNode rootNode = document.SelectSingleNode("SolverSettings");
+				Resume(rootNode);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = prevCulture;
+				UnsuppressEventNotification();
+			}
 		}
 
 		public virtual void Resume(XmlNode xmlNode)

@@ -67,6 +67,8 @@ namespace Melmedex.SolverManager.ServerLib
         public SolverManager() {
             // Created before Initialize so proxies loaded later have a list to join.
             solverJob = new List<SolverProxy>();
+            // Each instance initializes the library once more; its finalizer uninitializes it.
+            MiniCom.MelvirenCoInitialize(IntPtr.Zero);
 
             Initialize();
         }
@@ -96,8 +98,8 @@ namespace Melmedex.SolverManager.ServerLib
         #region Destructors
 
         /// <summary>
-        /// Runs on the finalizer thread whenever an instance is collected, so it pairs with the one
-        /// static initialize rather than with each constructor.
+        /// Runs on the finalizer thread whenever an instance is collected, and pairs with the
+        /// initialize in its constructor; the static one holds the library for the process.
         /// </summary>
         ~SolverManager() {
             // Uninitialize the Melviren.ComponentSystem library
@@ -356,16 +358,19 @@ namespace Melmedex.SolverManager.ServerLib
                             sp.AutomaticInputs,
                             sp.AutomaticOutputs);
 
-                        // Only tokens of successful submissions are collected; the first failure
-                        // ends the loop and the rest are not submitted.
+                        // The first failure ends the loop, the rest are not submitted, and the
+                        // failure is passed on to the caller.
                         jobTokens.Add(rsmHandler.SubmitJob(jobDefinition));
                     }
                 }
             }
             catch (Exception) {
+                // Cleared after a failure too, so each loaded solver is submitted at most once.
+                solverJob.Clear();
+                throw;
             }
             
-            // Cleared even after a failure, so each loaded solver is submitted at most once.
+            // Cleared after the submissions, so each loaded solver is submitted at most once.
             solverJob.Clear();
 
             // Serialize job tokens into XML string

@@ -276,10 +276,10 @@ namespace Melmedex.SolverManager.ServerLib
                     }
 
                     // The "Scalar2" table is looked up on the BC object itself, not on the scalar,
-                    // so when present it adds one more variation to the step for every scalar in
-                    // the loop.
+                    // so when present it adds one more variation to the step, after the first
+                    // scalar only.
                     var scalar2Table = obj.getChild("Table", "Scalar2") as ICAETable;
-                    if (scalar2Table != null)
+                    if (scalar2Table != null && scalar == scalars[0])
                     {
                         ICAEVector scalar2TimesVec = null;
                         if ((scalar2Table as ICAEObject).hasProperty("Time"))
@@ -407,9 +407,8 @@ namespace Melmedex.SolverManager.ServerLib
             get
             {
                 // _scopingIds is assigned only when the object had a "Scoping" property; otherwise
-                // it is null and this access throws rather than returning null. Only the first
-                // scoping id is resolved.
-                if (_scopingIds.Length <= 0)
+                // it is null and this returns null. Only the first scoping id is resolved.
+                if (_scopingIds == null || _scopingIds.Length <= 0)
                     return null;
                 var nodes = RefMgr.Scope(_scopingIds[0].ToString());
                 if (nodes == null)
@@ -422,7 +421,7 @@ namespace Melmedex.SolverManager.ServerLib
         {
             get
             {
-                if (_scopingIds.Length <= 0)
+                if (_scopingIds == null || _scopingIds.Length <= 0)
                     return null;
                 var elements = RefMgr.Scope(_scopingIds[0].ToString());
                 if (elements == null)
@@ -435,7 +434,7 @@ namespace Melmedex.SolverManager.ServerLib
         {
             get
             {
-                if (_scopingIds.Length <= 0)
+                if (_scopingIds == null || _scopingIds.Length <= 0)
                     return null;
                 var faces = RefMgr.Scope(_scopingIds[0].ToString());
                 if (faces == null)

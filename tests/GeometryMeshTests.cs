@@ -97,9 +97,9 @@ namespace Melmedex.SolverManager.Tests
             SMMesh mesh = Read("0", Mesh).Mesh;
             Assert.Equal(-1, mesh.GetBodyElementId(8));
             Assert.Equal(-1, mesh.GetBodyElementId(5));
-            Assert.Throws<NullReferenceException>(() => mesh.GetNodes(8));
-            Assert.Throws<NullReferenceException>(() => mesh.GetJointElementId(5));
-            Assert.Throws<NullReferenceException>(() => mesh.GetSpringNodes(2));
+            Assert.Null(mesh.GetNodes(8));
+            Assert.Equal(-1, mesh.GetJointElementId(5));
+            Assert.Null(mesh.GetSpringNodes(2));
             Assert.Null(mesh.GetBodyMesh(99));
 
             mesh = Read("0", "<Part/>").Mesh;

@@ -95,6 +95,11 @@ namespace Melmedex.SolverManager.Tests
             Assert.False(File.Exists(Path.Combine(dir, "A.out")));
 
             Assert.Empty(Ids(manager.Run(false, null, "study")));
+
+            manager = Loaded(dir, "cluster", "Q1", "C", "D");
+            File.Delete(Path.Combine(dir, "C.in"));
+            Assert.Throws<FileNotFoundException>(() => manager.Run(false, null, "study"));
+            Assert.Empty(Ids(manager.Run(false, null, "study")));
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Xml;
 using Melmedex.Core.Units;
 using Melmedex.SolverManager.ServerLib;
@@ -23,6 +25,8 @@ namespace Melmedex.SolverManager.Tests
         <Variable name='Temperature' unit='C'>100 20</Variable>
         <Variable name=""Young's Modulus"" unit='Pa'>1.9e11 2e11</Variable>
       </Sheet></PropertyData>
+      <PropertyData name='Reference Temperature'><Sheet name='Orthotropic'/>
+        <Sheet name='Isotropic'><Variable name='Temperature' unit='C'>22</Variable></Sheet></PropertyData>
     </Material>
     <Material name='Copper'>
       <PropertyData name='Density'><Sheet name='Isotropic'><Variable name='Density' unit='lb/ft3'>556</Variable></Sheet></PropertyData>
@@ -49,6 +53,7 @@ namespace Melmedex.SolverManager.Tests
             Assert.Equal(7.85e-6, Assert.Single(material.Data("Steel", "Density", "Isotropic", "", "Density", false)), 15);
             Assert.Equal(new[] { 190000.0, 200000.0 }, material.Data("Steel", "Elasticity", "Isotropic", "", "Young's Modulus", false));
             Assert.Equal(new[] { 20.0, 100.0 }, material.Data("Steel", "Elasticity", "Isotropic", "", "Temperature", true));
+            Assert.Equal(new[] { 22.0 }, material.Data("Steel", "Reference Temperature", "Isotropic", "", "Temperature", false));
             Assert.Empty(material.Data("Copper", "Elasticity", "Isotropic", "", "Young's Modulus", false));
         }
 
@@ -70,6 +75,9 @@ namespace Melmedex.SolverManager.Tests
             TestSettings resumed = new TestSettings();
             resumed.Resume(saved);
             Assert.Equal(2.5, resumed.Pressure);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Assert.Throws<XmlException>(() => resumed.Resume(saved.Substring(0, saved.Length / 2)));
+            Assert.Same(culture, Thread.CurrentThread.CurrentCulture);
 
             List<string> changes = new List<string>();
             settings.PropertyValueChanged += (sender, e) => changes.Add(e.Name + "=" + e.NewValue);

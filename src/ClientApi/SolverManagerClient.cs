@@ -163,9 +163,9 @@ namespace Melmedex.SolverManager.ServerLib.ClientApi
                 return;
             }
 
-            // Provide the extended settings required to handle and dispatich callback message to the client side.
+            // Provide the settings required to handle and dispatch callback messages to the client side.
             BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
-            provider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
+            provider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
 
             BinaryClientFormatterSinkProvider clientSideProvider = new BinaryClientFormatterSinkProvider();
 
