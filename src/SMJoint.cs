@@ -132,14 +132,14 @@ namespace Melmedex.SolverManager.ServerLib
             GetValue<String>(caeJoint, "ScopingType", ref scopingType);
             GetValue<uint>(caeJoint, "DOFMask", ref dofMask);
 
-            String dumb = "";
-            String dumb2 = "";
-            GetValue<String>(caeJoint, "MobileCoordinateSysId", ref dumb);
+            String mobileCsysIdText = "";
+            String referenceCsysIdText = "";
+            GetValue<String>(caeJoint, "MobileCoordinateSysId", ref mobileCsysIdText);
             // Convert.ToUInt32 throws on text that is not a number. A null string converts to 0,
             // which is treated below as "no coordinate system".
-            mobileCoordinateSystemId = Convert.ToUInt32(dumb);
-            GetValue<String>(caeJoint, "ReferenceCoordinateSysId", ref dumb2);
-            referenceCoordinateSystemId = Convert.ToUInt32(dumb2);
+            mobileCoordinateSystemId = Convert.ToUInt32(mobileCsysIdText);
+            GetValue<String>(caeJoint, "ReferenceCoordinateSysId", ref referenceCsysIdText);
+            referenceCoordinateSystemId = Convert.ToUInt32(referenceCsysIdText);
             // If the Scoping property is absent, refs can stay null, and the refs.Length checks
             // below would then throw.
             GetValue<int>(caeJoint, "Scoping", ref refs);
@@ -153,8 +153,8 @@ namespace Melmedex.SolverManager.ServerLib
             // and stopsMax and as 2*i into stopTypesMin.
             for (int i = 0; i < dofNames.Length; i++)
             {
-                ICAEObject dumb3 = caeJoint.getChild("JointStop", dofNames[i]);
-                if (dumb3 != null)
+                ICAEObject jointStop = caeJoint.getChild("JointStop", dofNames[i]);
+                if (jointStop != null)
                 {
                     // Restitution is read only once, on the first stop found, no matter how many
                     // degrees of freedom have stops.
@@ -164,48 +164,48 @@ namespace Melmedex.SolverManager.ServerLib
                         GetValue<double>(caeJoint, "Restitution", ref restitution);
                     }
 
-                    String type1 = "";
-                    String type2 = "";
+                    String minType = "";
+                    String maxType = "";
 
-                    if (dumb3.hasProperty("MinType"))
+                    if (jointStop.hasProperty("MinType"))
                     {
-                        GetValue<String>(dumb3, "MinType", ref type1);
+                        GetValue<String>(jointStop, "MinType", ref minType);
                         // Any MinType other than "Stop" or "Lock" leaves the slot at its previous
                         // value, which is 0 on a new object.
-                        if (type1 == "Stop")
+                        if (minType == "Stop")
                         {
                             stopTypesMin[i * 2] = 1;
                         }
-                        else if (type1 == "Lock")
+                        else if (minType == "Lock")
                         {
                             stopTypesMin[i * 2] = 2;
                         }
 
                     }
 
-                    if (dumb3.hasProperty("MinValue"))
+                    if (jointStop.hasProperty("MinValue"))
                     {
-                        GetValue<double>(dumb3, "MinValue", ref stopsMin[i]);
+                        GetValue<double>(jointStop, "MinValue", ref stopsMin[i]);
                     }
 
-                    if (dumb3.hasProperty("MaxType"))
+                    if (jointStop.hasProperty("MaxType"))
                     {
-                        GetValue<String>(dumb3, "MaxType", ref type2);
-                        if (type2 == "Stop")
+                        GetValue<String>(jointStop, "MaxType", ref maxType);
+                        if (maxType == "Stop")
                         {
                             // The max-side type goes into the odd slot of stopTypesMin, next to
                             // the min-side type at 2*i.
                             stopTypesMin[i * 2 + 1] = 1;
                         }
-                        else if (type2 == "Lock")
+                        else if (maxType == "Lock")
                         {
                             stopTypesMin[i * 2 + 1] = 2;
                         }
                     }
 
-                    if (dumb3.hasProperty("MaxValue"))
+                    if (jointStop.hasProperty("MaxValue"))
                     {
-                        GetValue<double>(dumb3, "MaxValue", ref stopsMax[i]);
+                        GetValue<double>(jointStop, "MaxValue", ref stopsMax[i]);
                     }
                 }
 
@@ -213,9 +213,9 @@ namespace Melmedex.SolverManager.ServerLib
             }
 
 
-            ICAEObject RadGap = caeJoint.getChild("JointStop", "RadialGap");
+            ICAEObject radialGap = caeJoint.getChild("JointStop", "RadialGap");
 
-            if (RadGap == null)
+            if (radialGap == null)
             {
                 hasRadialGap = false;
             }
@@ -226,12 +226,12 @@ namespace Melmedex.SolverManager.ServerLib
                 GetValue<double>(caeJoint, "Restitution", ref restitution);
                 hasRadialGap = true;
 
-                GetValue<double>(RadGap, "InnerDiameter", ref innerDiameter);
+                GetValue<double>(radialGap, "InnerDiameter", ref innerDiameter);
 
-                GetValue<double>(RadGap, "OuterDiameter", ref outerDiameter);
+                GetValue<double>(radialGap, "OuterDiameter", ref outerDiameter);
 
                 // Height keeps its default of 1.0 if the property does not fill it.
-                GetValue<double>(RadGap, "Height", ref height);
+                GetValue<double>(radialGap, "Height", ref height);
             }
 
 
@@ -244,8 +244,8 @@ namespace Melmedex.SolverManager.ServerLib
                 // {0,1,1,0,1,1}.
                 if (i != 3)
                 {
-                    int tmp = mask << i;
-                    if ((dofMask & tmp) == 0)
+                    int bit = mask << i;
+                    if ((dofMask & bit) == 0)
                     {
                         dof[j++] = 1;
                     }
@@ -257,8 +257,8 @@ namespace Melmedex.SolverManager.ServerLib
             }
 
             ICAEDatabase db = caeJoint.getDatabase();
-            ICAEIdentity c;
-            ICAEObject o;
+            ICAEIdentity csysIdentity;
+            ICAEObject csysObject;
 
             // if mobileCoordinateSystemId is zero, then the mobileCoordinateSystem does not exist
             // and if the joint is of type "Translational" or "PointOnCurve", the server does not 
@@ -273,9 +273,9 @@ namespace Melmedex.SolverManager.ServerLib
                 }
                 else
                 {
-                    c = db.getFactory().createCAEIdentity("CoordinateSystemRep", "CoordinateSystemRep", mobileCoordinateSystemId);
-                    o = caeJoint.getObjectById(c);
-                    mcsys.Read(o);
+                    csysIdentity = db.getFactory().createCAEIdentity("CoordinateSystemRep", "CoordinateSystemRep", mobileCoordinateSystemId);
+                    csysObject = caeJoint.getObjectById(csysIdentity);
+                    mcsys.Read(csysObject);
                 }
             }
 
@@ -290,9 +290,9 @@ namespace Melmedex.SolverManager.ServerLib
                 }
                 else
                 {
-                    c = db.getFactory().createCAEIdentity("CoordinateSystemRep", "CoordinateSystemRep", referenceCoordinateSystemId);
-                    o = caeJoint.getObjectById(c);
-                    rcsys.Read(o);
+                    csysIdentity = db.getFactory().createCAEIdentity("CoordinateSystemRep", "CoordinateSystemRep", referenceCoordinateSystemId);
+                    csysObject = caeJoint.getObjectById(csysIdentity);
+                    rcsys.Read(csysObject);
                 }
             }
 
@@ -310,11 +310,11 @@ namespace Melmedex.SolverManager.ServerLib
             }
 
             // Get Part reference for the reference part
-            ICAEScoping scope = RefMgr.Scope(refs[0].ToString());
-            IMelvirenEnumerable scEnum = scope as IMelvirenEnumerable;
-            if (scEnum != null)
+            ICAEScoping referenceScope = RefMgr.Scope(refs[0].ToString());
+            IMelvirenEnumerable referenceScEnum = referenceScope as IMelvirenEnumerable;
+            if (referenceScEnum != null)
             {
-                IMelvirenEnumerator melvirenEnum = scEnum.GetEnumerator();
+                IMelvirenEnumerator melvirenEnum = referenceScEnum.GetEnumerator();
                 // If the scope holds several references, the last one wins, because each pass
                 // overwrites referencePartId.
                 while (melvirenEnum.MoveNext())
@@ -325,11 +325,11 @@ namespace Melmedex.SolverManager.ServerLib
             }
 
             // Get Part reference for the mobile part
-            ICAEScoping scope2 = RefMgr.Scope(refs[1].ToString());
-            IMelvirenEnumerable scEnum2 = scope2 as IMelvirenEnumerable;
-            if (scEnum2 != null)
+            ICAEScoping mobileScope = RefMgr.Scope(refs[1].ToString());
+            IMelvirenEnumerable mobileScEnum = mobileScope as IMelvirenEnumerable;
+            if (mobileScEnum != null)
             {
-                IMelvirenEnumerator melvirenEnum = scEnum2.GetEnumerator();
+                IMelvirenEnumerator melvirenEnum = mobileScEnum.GetEnumerator();
                 // The last reference in the mobile scope sets mobilePartId in the same way.
                 while (melvirenEnum.MoveNext())
                 {
@@ -414,7 +414,7 @@ namespace Melmedex.SolverManager.ServerLib
                 // target scope, and any later entries are enumerated but not stored.
                 for (uint index = 1; index <= count; index++)
                 {
-                    String scopingId = ((Object)scopeVector[index]).ToString();
+                    String scopingId = scopeVector[index].ToString();
                     ICAEScoping scoping = RefMgr.Scope(scopingId);
                     IMelvirenEnumerable melvirenScopingEnum = (IMelvirenEnumerable)scoping;
                     IMelvirenEnumerator scopeEnum = melvirenScopingEnum.GetEnumerator();
@@ -436,10 +436,10 @@ namespace Melmedex.SolverManager.ServerLib
             }
             if (caeJoint.hasProperty("RBDInternalForceKinematic"))
             {
-                bool tmp = false;
-                this.GetValue<bool>(caeJoint, "RBDInternalForceKinematic", ref tmp);
+                bool internalForceKinematic = false;
+                this.GetValue<bool>(caeJoint, "RBDInternalForceKinematic", ref internalForceKinematic);
                 // The flag is only ever raised here, never cleared.
-                if (tmp == true)
+                if (internalForceKinematic == true)
                 {
                     RBDInternalForceKinematic = true;
                 }
@@ -464,39 +464,38 @@ namespace Melmedex.SolverManager.ServerLib
 
             // Each child is one 3x3 block of the 6x6 matrix. The block number is taken from the
             // child's name, starting at character 6.
-            ICAEVector caePropertyNames = caeBushing.getChildrenByType("Matrix3X3");
+            ICAEVector caeMatrices = caeBushing.getChildrenByType("Matrix3X3");
 
-            for (int i = 0; i < caePropertyNames.Count; i++)
+            for (int i = 0; i < caeMatrices.Count; i++)
             {
-                ICAEObject caeVectorRow = caePropertyNames[(uint)i + 1] as ICAEObject;
-                String name = caeVectorRow.Name;
+                ICAEObject caeMatrix = caeMatrices[(uint)i + 1] as ICAEObject;
                 // This throws if the name is shorter than 6 characters or its suffix is not an
                 // integer.
-                int num = (int.Parse(name.Substring(6)));
-                double[] temp = new double[3];
-                // The offsets place the rows of block num into the 36-entry row-major array. For
-                // example, num = 0 writes rows at 0, 6 and 12, so it fills rows 0-2, columns 0-2.
-                // num = 1 writes at 3, 9 and 15, so it fills rows 0-2, columns 3-5. num = 2 writes
+                int blockNum = (int.Parse(caeMatrix.Name.Substring(6)));
+                double[] rowValues = new double[3];
+                // The offsets place the rows of blockNum into the 36-entry row-major array. For
+                // example, blockNum = 0 writes rows at 0, 6 and 12, so it fills rows 0-2, columns 0-2.
+                // blockNum = 1 writes at 3, 9 and 15, so it fills rows 0-2, columns 3-5. blockNum = 2 writes
                 // at 18, 24 and 30.
-                if (num % 2 == 0)
+                if (blockNum % 2 == 0)
                 {
-                    GetValue<double>(caeVectorRow, "Row0", ref temp);
-                    // CopyTo throws if num*9 + 3 goes past the 36 entries, which limits the valid
+                    GetValue<double>(caeMatrix, "Row0", ref rowValues);
+                    // CopyTo throws if blockNum*9 + 3 goes past the 36 entries, which limits the valid
                     // block numbers.
-                    temp.CopyTo(bushingArray, num * 9);
-                    GetValue<double>(caeVectorRow, "Row1", ref temp);
-                    temp.CopyTo(bushingArray, num * 9 + 6);
-                    GetValue<double>(caeVectorRow, "Row2", ref temp);
-                    temp.CopyTo(bushingArray, num * 9 + 12);
+                    rowValues.CopyTo(bushingArray, blockNum * 9);
+                    GetValue<double>(caeMatrix, "Row1", ref rowValues);
+                    rowValues.CopyTo(bushingArray, blockNum * 9 + 6);
+                    GetValue<double>(caeMatrix, "Row2", ref rowValues);
+                    rowValues.CopyTo(bushingArray, blockNum * 9 + 12);
                 }
                 else
                 {
-                    GetValue<double>(caeVectorRow, "Row0", ref temp);
-                    temp.CopyTo(bushingArray, num * 9 - 6);
-                    GetValue<double>(caeVectorRow, "Row1", ref temp);
-                    temp.CopyTo(bushingArray, num * 9);
-                    GetValue<double>(caeVectorRow, "Row2", ref temp);
-                    temp.CopyTo(bushingArray, num * 9 + 6);
+                    GetValue<double>(caeMatrix, "Row0", ref rowValues);
+                    rowValues.CopyTo(bushingArray, blockNum * 9 - 6);
+                    GetValue<double>(caeMatrix, "Row1", ref rowValues);
+                    rowValues.CopyTo(bushingArray, blockNum * 9);
+                    GetValue<double>(caeMatrix, "Row2", ref rowValues);
+                    rowValues.CopyTo(bushingArray, blockNum * 9 + 6);
                 }
             }
         }
@@ -582,12 +581,12 @@ namespace Melmedex.SolverManager.ServerLib
 	    /// <summary>
 	    /// Stores the data from the nonlinear terms in the Nonlinear Terms Array
 	    /// </summary>
-	    /// <param name="NonLinearTerms"></param>
-        private int ReadNonLinearTerms(ICAEObject NonLinearTerms)
+	    /// <param name="caeNonLinearTerms"></param>
+        private int ReadNonLinearTerms(ICAEObject caeNonLinearTerms)
         {
             // There are 21 names, one for each upper-triangle slot of the 6x6 matrix, listed row
             // by row. Their order has to match the nested loop below.
-            String[] PerUnitNames = new String[] {
+            String[] perUnitNames = new String[] {
                   "PerUnitXDeltaFx",   
                   "PerUnitXDeltaFy", 
                   "PerUnitXDeltaFz", 
@@ -618,11 +617,11 @@ namespace Melmedex.SolverManager.ServerLib
             {
                 for (j = i; j < 6; j++)
                 {
-                    ICAEObject Table = NonLinearTerms.getChild("Table", PerUnitNames[k]);
-                    if (Table != null)
+                    ICAEObject table = caeNonLinearTerms.getChild("Table", perUnitNames[k]);
+                    if (table != null)
                     {
                         nonLinearTerms[6 * i + j] = new SMNonLinearForceDisplacementCurve();
-                        int error = ReadForceDisplacementCurve(Table, nonLinearTerms[6 * i + j]);
+                        int error = ReadForceDisplacementCurve(table, nonLinearTerms[6 * i + j]);
                         if (error == 0)
                         {
                             // The term is tagged with (column, row), which is the reverse of the
@@ -696,30 +695,30 @@ namespace Melmedex.SolverManager.ServerLib
         /// return false.</returns>
         public bool HasNonZeroMatrix()
         {
-            bool flag2 = false;
+            bool hasNonZero = false;
             for (int row = 0; row <= 5; row++)
             {
                 for (int col = 0; col <= 5; col++)
                 {
                     if (stiffBushing[6 * row + col] != 0)
                     {
-                        flag2 = true;
+                        hasNonZero = true;
                     }
 
                     if (dampBushing[6 * row + col] != 0)
                     {
-                        flag2 = true;
+                        hasNonZero = true;
                     }
 
                     // Any nonlinear curve counts as well, even when both bushing matrices are all
                     // zero.
                     if (nonLinearTerms[6 * row + col] != null)
                     {
-                        flag2 = true;
+                        hasNonZero = true;
                     }
                 }
             }
-            return flag2;
+            return hasNonZero;
         }
 
         #endregion Private Methods

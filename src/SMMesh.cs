@@ -57,7 +57,7 @@ namespace Melmedex.SolverManager.ServerLib
         public uint GetElement(uint entityId)
         {
             // The scope is looked up but not used, and the method always returns 0.
-            ICAEScoping ns = RefMgr.Scope(entityId.ToString());
+            ICAEScoping scope = RefMgr.Scope(entityId.ToString());
 
             return 0;
         }
@@ -69,15 +69,14 @@ namespace Melmedex.SolverManager.ServerLib
             {
                 return 0;
             }
-            IAssemblyMesh mesh = _mesh;
-            IElement elem = mesh.GetElement(0, (uint)MeshEntityType.mtetMechanicalBeam2, elemReference, 0, (int)MeshElement.Default);
+            IElement elem = _mesh.GetElement(0, (uint)MeshEntityType.mtetMechanicalBeam2, elemReference, 0, (int)MeshElement.Default);
 
             if (elem == null)
             {
                 return -1;
             }
 
-            return (Int32)elem.Id;
+            return elem.Id;
 
         }
         /// <summary>
@@ -118,7 +117,7 @@ namespace Melmedex.SolverManager.ServerLib
             {
                 return -1;
             }
-            return (Int32)elem.Id;
+            return elem.Id;
         }
 
         /// <summary>
@@ -134,8 +133,7 @@ namespace Melmedex.SolverManager.ServerLib
                 return null;
             }
 
-            IAssemblyMesh mesh = _mesh;
-            IElement elem = mesh.GetElement(0, (uint)MeshEntityType.mtetMechanicalBeam2, elemReference, 0, (int)MeshElement.Default);
+            IElement elem = _mesh.GetElement(0, (uint)MeshEntityType.mtetMechanicalBeam2, elemReference, 0, (int)MeshElement.Default);
 
             // An unknown reference yields null.
             if (elem == null)
@@ -281,8 +279,7 @@ namespace Melmedex.SolverManager.ServerLib
             {
                 return 0;
             }
-            int maxParts = _mesh.NumParts;
-            return maxParts;
+            return _mesh.NumParts;
         }
         #endregion Public Methods
 

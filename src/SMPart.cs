@@ -12,7 +12,7 @@ namespace Melmedex.SolverManager.ServerLib
 {
     public class SMPart : SMObject
     {
-        private SMCSys _csys2;
+        private SMCSys _csys;
 
         private double _mass;
         private double _size;
@@ -36,9 +36,9 @@ namespace Melmedex.SolverManager.ServerLib
         {
             base.Read(obj);
             ICAEPropertyValue gidVal = obj.getProperty("PartId");
-            _gId = Convert.ToUInt32((gidVal as ICAEPropertyValue).Value);
+            _gId = Convert.ToUInt32(gidVal.Value);
 
-            _csys2 = new SMCSys(CAERep, RefMgr);
+            _csys = new SMCSys(CAERep, RefMgr);
 
 
             GetValue<double>(obj, "Mass", ref _mass);
@@ -59,27 +59,27 @@ namespace Melmedex.SolverManager.ServerLib
                 {
                     if (CAERep.CoordinateSystems.ContainsKey(csysChild.Id))
                     {
-                        this._csys2 = CAERep.CoordinateSystems[csysChild.Id];
+                        this._csys = CAERep.CoordinateSystems[csysChild.Id];
                     }
                     else
-                        this._csys2.Read(csysChild);
+                        this._csys.Read(csysChild);
                 }
             }
             for (int i = 0; i < 9; i++)
             {
-                _principalMomentAxes[i] = _csys2.Rotation[i];
+                _principalMomentAxes[i] = _csys.Rotation[i];
             }
 
             for (int i = 0; i < 3; i++)
             {
-                _centroid[i] = _csys2.Origin[i];
+                _centroid[i] = _csys.Origin[i];
             }
 
             IPmPart gpart = CAERep.PartMgr.get_PartById(_gId);
 
             string sysUnitName;
-            ICAERepUnitSystemAdaptorDS comp = new CAERepUnitSystemAdaptorDS();
-            comp.getUnits((int)enumCAERepCategories.kePhysicsCategoryLength, Convert.ToInt32(CAERep.SolverControls.UnitSystem), out sysUnitName);
+            ICAERepUnitSystemAdaptorDS unitAdaptor = new CAERepUnitSystemAdaptorDS();
+            unitAdaptor.getUnits((int)enumCAERepCategories.kePhysicsCategoryLength, Convert.ToInt32(CAERep.SolverControls.UnitSystem), out sysUnitName);
 
             IMelvirenTransform aTransform = gpart.Transform;
             this._worldXform[0] = aTransform.get_At(0, 0);
@@ -125,8 +125,8 @@ namespace Melmedex.SolverManager.ServerLib
             string geomType = _bodies[0].GeometryType;
             for (int i = 1; i < _bodies.Count; i++)
             {
-                string geomType2 = _bodies[i].GeometryType;
-                if (geomType2 != geomType)
+                string otherGeomType = _bodies[i].GeometryType;
+                if (otherGeomType != geomType)
                 {
                     bRes = true;
                     break;
@@ -205,7 +205,7 @@ namespace Melmedex.SolverManager.ServerLib
 
         public SMCSys Xform
         {
-            get { return this._csys2; }
+            get { return this._csys; }
         }
 
         public double[] WorldXform

@@ -11,7 +11,7 @@ namespace Melmedex.SolverManager.ServerLib
         private double _longitudinalStiffness;
         private double _longitudinalDamping;
         private double _rotationalStiffness;
-        private double _rotatationalDamping;
+        private double _rotationalDamping;
         private double _preloadLength;
         private double _preloadTorque;
         private double _preloadRotation;
@@ -59,7 +59,7 @@ namespace Melmedex.SolverManager.ServerLib
             }
 
             GetValue<double>(obj, "TorsionalStiffness", ref _rotationalStiffness);
-            GetValue<double>(obj, "TorsionalDamping", ref _rotatationalDamping);
+            GetValue<double>(obj, "TorsionalDamping", ref _rotationalDamping);
             GetValue<uint>(obj, "MobileMelvirenPoint", ref _mobilePointId);
             GetValue<uint>(obj, "ReferenceMelvirenPoint", ref _referencePointId);
             GetValue<string>(obj, "PreloadType", ref _preloadType);
@@ -205,7 +205,7 @@ namespace Melmedex.SolverManager.ServerLib
         {
             get
             {
-                return this._rotatationalDamping;
+                return this._rotationalDamping;
             }
         }
 
