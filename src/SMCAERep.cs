@@ -539,7 +539,7 @@ namespace Melmedex.SolverManager.ServerLib
 
             for (UInt32 i = 1; i <= caeVector.Count; i++)
             {
-                childObject = caeVector[(UInt32)i] as ICAEObject;
+                childObject = caeVector[i] as ICAEObject;
                 SMPointMass pmass = new SMPointMass(this, this.RefMgr);
                 pmass.Read(childObject);
                 _pointMasses.Add(pmass);
@@ -564,7 +564,7 @@ namespace Melmedex.SolverManager.ServerLib
 
             for (UInt32 i = 1; i <= caeVector.Count; i++)
             {
-                childObject = caeVector[(UInt32)i] as ICAEObject;
+                childObject = caeVector[i] as ICAEObject;
                 SMPointLoad pload = new SMPointLoad(this, this.RefMgr);
                 pload.Read(childObject);
                 _pointLoads.Add(pload);
@@ -592,7 +592,7 @@ namespace Melmedex.SolverManager.ServerLib
             }
             for (UInt32 i = 1; i <= caeVector.Count; i++)
             {
-                childObject = caeVector[(UInt32)i] as ICAEObject;
+                childObject = caeVector[i] as ICAEObject;
                 SMPointDriver pdriver = new SMPointDriver(this, this.RefMgr);
                 pdriver.Read(childObject);
                 _pointDrivers.Add(pdriver);
@@ -797,10 +797,10 @@ namespace Melmedex.SolverManager.ServerLib
             // Get the Active Assembly ID. This is the anchor point of the
             // entire entity tree from the CAERep
 
-            ICAEObject bcs = obj.getChild("GeometryRep", "GeometryRep");
+            ICAEObject activeAssyObject = obj.getChild("GeometryRep", "GeometryRep");
             // This runs before the null check on the vector, so the active assembly id is
             // refreshed even when there are no cross sections.
-            GetValue<UInt32>(bcs, "ActiveAssembly", ref _activeAssyId);
+            GetValue<UInt32>(activeAssyObject, "ActiveAssembly", ref _activeAssyId);
 
             ICAEVector caeVector = obj.getObjects("BeamCrossSection", "BeamCrossSection");
 
@@ -816,10 +816,10 @@ namespace Melmedex.SolverManager.ServerLib
             {
                 caeObject = (ICAEObject)caeVector[i];
                 // Create SMBeamCrossSection object here
-                SMBeamCrossSection bcs1 = new SMBeamCrossSection(this, this.RefMgr);
-                bcs1.Read(caeObject);
+                SMBeamCrossSection crossSection = new SMBeamCrossSection(this, this.RefMgr);
+                crossSection.Read(caeObject);
                 // Cross sections are keyed by Id. A duplicate Id throws.
-                _beamCrossSections.Add(bcs1.Id, bcs1);
+                _beamCrossSections.Add(crossSection.Id, crossSection);
             }
 
             return 0;
@@ -1290,12 +1290,12 @@ namespace Melmedex.SolverManager.ServerLib
             }
 
             // Find current working directory
-            string CWD = FilePath.TrimEnd("CAERep.xml".ToCharArray());
+            string workingDir = FilePath.TrimEnd("CAERep.xml".ToCharArray());
 
-            string _caeRepOut = Path.Combine(CWD, "CAERepOutput.xml");
+            string caeRepOutPath = Path.Combine(workingDir, "CAERepOutput.xml");
 
             // The output is saved beside the input and overwrites any earlier CAERepOutput.xml.
-            _caeRepXMLOut.save(_caeRepOut);
+            _caeRepXMLOut.save(caeRepOutPath);
 
             return cnt;
         }

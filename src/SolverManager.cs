@@ -337,22 +337,22 @@ namespace Melmedex.SolverManager.ServerLib
                             : RsmHandler.CreateRsm(host,queue);
 
                         //AnalysisJobs are assigned specific names. The name is used to find the configuration file for job submission.
-                        string AnalysisType = (sp.Name == "MBD") ? "RBD" : sp.Name;
-                        string AnalysisJob = "Mechanical_" + AnalysisType.ToUpper();
+                        string analysisType = (sp.Name == "MBD") ? "RBD" : sp.Name;
+                        string analysisJob = "Mechanical_" + analysisType.ToUpper();
 
                         //To support Download input/output: we need to differentiate different solve jobs
                         if (!String.IsNullOrEmpty(name))
                         {
                             //Name used for data transfer directory of autodyn
-                            AnalysisType = (sp.Name == "AUTODYN") ? name : AnalysisType;
+                            analysisType = (sp.Name == "AUTODYN") ? name : analysisType;
                         }
 
                         var jobDefinition = new JobDefinition(
                             sp.InputFiles,
                             sp.OutputFiles,
                             sp.SolverDir,
-                            AnalysisType, //for data transfer directory name
-                            AnalysisJob, //for rsm config file
+                            analysisType, //for data transfer directory name
+                            analysisJob, //for rsm config file
                             sp.TemplateFile,
                             DownloadOption.Deferred,
                             sp.AutomaticInputs,
@@ -429,8 +429,8 @@ namespace Melmedex.SolverManager.ServerLib
 
                 // Get supported property names from every solver in the solver inventory
                 foreach (SolverProxy proxy in Inventory.Solvers) {
-                    List<MetaProperty> names = GetSupportedProperties(proxy, category, physicsType, analysisType);
-                    result.AddRange(names);
+                    List<MetaProperty> properties = GetSupportedProperties(proxy, category, physicsType, analysisType);
+                    result.AddRange(properties);
                 }
                 return result;
             }

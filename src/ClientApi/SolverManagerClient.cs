@@ -215,8 +215,8 @@ namespace Melmedex.SolverManager.ServerLib.ClientApi
                 try
                 {
                     // If the process already opend the mutex, this will not fail.
-                    Mutex test = Mutex.OpenExisting("Melmedex.SolverManager.140", System.Security.AccessControl.MutexRights.FullControl);
-                    test.Close();
+                    Mutex existingMutex = Mutex.OpenExisting("Melmedex.SolverManager.140", System.Security.AccessControl.MutexRights.FullControl);
+                    existingMutex.Close();
                     result = true;
                 }
                 catch (Exception)
@@ -251,8 +251,8 @@ namespace Melmedex.SolverManager.ServerLib.ClientApi
 
         public static string GetPortSpecifierPath()
         {
-            string SolverManagerFilesDirectory = System.IO.Path.GetTempPath() as string;
-            string portSpecifierPath = Path.Combine(SolverManagerFilesDirectory, PortSpecifierFileName);
+            string tempDirectory = System.IO.Path.GetTempPath();
+            string portSpecifierPath = Path.Combine(tempDirectory, PortSpecifierFileName);
             return portSpecifierPath;
         }
 
