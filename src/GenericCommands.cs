@@ -213,13 +213,13 @@ namespace Melmedex.SolverManager.ServerLib
                 //Search for the unix or windows part of xml
                 bool isSSH = !string.IsNullOrEmpty(keyword) && (keyword.Contains("SSH") || keyword.Contains("RSH"));
 
-                string OS = "windows";
+                string osName = "windows";
                 if (System.Environment.OSVersion.Platform == PlatformID.Unix || isSSH)
                 {
-                    OS = "unix";
+                    osName = "unix";
                 }
 
-                nNode = cmdNode.SelectSingleNode(OS);
+                nNode = cmdNode.SelectSingleNode(osName);
                 if (nNode == null)
                 {
                     // The message says Windows, but it is also thrown when the unix block is
@@ -464,19 +464,19 @@ namespace Melmedex.SolverManager.ServerLib
                 return node.InnerText;
             }
            
-            System.Xml.XmlNodeList nodes = node.SelectNodes("env");
-            foreach (System.Xml.XmlNode n in nodes)
+            System.Xml.XmlNodeList envNodes = node.SelectNodes("env");
+            foreach (System.Xml.XmlNode envNode in envNodes)
             {
-                if (n.Attributes["name"] == null)
+                if (envNode.Attributes["name"] == null)
                 {
                     continue;
                 }
-                string nvalue = System.Environment.GetEnvironmentVariable(n.Attributes["name"].InnerText);
+                string nvalue = System.Environment.GetEnvironmentVariable(envNode.Attributes["name"].InnerText);
                 if (string.IsNullOrEmpty(nvalue))
                 {
-                    environment.TryGetValue(n.Attributes["name"].InnerText, out nvalue); //val was not already an env var, then look in custom env                   
+                    environment.TryGetValue(envNode.Attributes["name"].InnerText, out nvalue); //val was not already an env var, then look in custom env                   
                 }
-                if (string.IsNullOrEmpty(nvalue) || !nvalue.Equals(n.InnerText, StringComparison.OrdinalIgnoreCase))
+                if (string.IsNullOrEmpty(nvalue) || !nvalue.Equals(envNode.InnerText, StringComparison.OrdinalIgnoreCase))
                 {
                     return null;
                 }
@@ -675,13 +675,13 @@ namespace Melmedex.SolverManager.ServerLib
             }
 
             //The command arguments
-            appNode = xmlNode.SelectSingleNode("args");
-            if (appNode != null)
+            System.Xml.XmlNode argsNode = xmlNode.SelectSingleNode("args");
+            if (argsNode != null)
             {
-                System.Xml.XmlNodeList argNodes = appNode.SelectNodes("arg");
+                System.Xml.XmlNodeList argNodes = argsNode.SelectNodes("arg");
                 if (argNodes.Count == 0)
                 {
-                    command.Arguments = appNode.InnerText;
+                    command.Arguments = argsNode.InnerText;
                 }
                 foreach (System.Xml.XmlNode argNode in argNodes)
                 {

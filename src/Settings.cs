@@ -175,8 +175,7 @@ namespace Melmedex.SolverManager.ServerLib
 		public static Quantity CreateQuantity( double value, string quantityName )
 		{
 			string strUnit = UnitsManager.GetQuantityUnitForUnitSystem( "SI", quantityName ); //always get mks unit since input val should always be mks unit
-			Quantity result = new Quantity( value, strUnit );
-			return result;
+			return new Quantity( value, strUnit );
 		}
 
 		#region Validation Functions and Properties
@@ -368,8 +367,7 @@ namespace Melmedex.SolverManager.ServerLib
 		protected internal string FormatDisplayString(double value)
 		{
 			// The threshold is 10 to the power SignificantDigits, e.g. 1.0e5 for 5 digits.
-			string minValStr = "1.0e" + SignificantDigits.ToString();
-			double pwrLimit = Double.Parse(minValStr, CultureInfo.InvariantCulture);
+			double pwrLimit = Double.Parse("1.0e" + SignificantDigits.ToString(), CultureInfo.InvariantCulture);
 			// Values beyond the threshold, and nonzero values closer to zero than 0.1, are shown
 			// in exponent form.
 			if (value > pwrLimit || value < -1.0 * pwrLimit ||(value > -0.1 && value < 0.1 && value != 0.0))
@@ -378,11 +376,11 @@ namespace Melmedex.SolverManager.ServerLib
 				// This is the mantissa's fraction digits, taken from index 2 up to the 'e', and it
 				// assumes one leading digit and a separator. Trailing zeros are then removed, e.g.
 				// 1.50000e+005 becomes 1.5e+005.
-				string strTop = valueString.Substring(2, valueString.Substring(2).LastIndexOf('e'));
-				string strBottom = valueString.Substring(2, valueString.Substring(2).LastIndexOf('e')).TrimEnd(new char[] { '0' });
-				if (strTop == strBottom)
+				string fraction = valueString.Substring(2, valueString.Substring(2).LastIndexOf('e'));
+				string trimmedFraction = valueString.Substring(2, valueString.Substring(2).LastIndexOf('e')).TrimEnd(new char[] { '0' });
+				if (fraction == trimmedFraction)
 					return valueString;
-				return valueString.Replace(strTop, strBottom);
+				return valueString.Replace(fraction, trimmedFraction);
 			}
 			// Whole numbers get a trailing decimal separator, e.g. 12 is shown as "12." in the
 			// current culture.
