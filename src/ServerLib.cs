@@ -116,8 +116,8 @@ namespace Melmedex.SolverManager.ServerLib
         double[] _independent;
         double[] _dependent;
 
-        string _indepenedentType;
-        string _depenentType;
+        string _independentType;
+        string _dependentType;
 
         string _function;
 
@@ -127,14 +127,14 @@ namespace Melmedex.SolverManager.ServerLib
 
         public string IndependentType
         {
-			get { return _indepenedentType; }
-			internal set { _indepenedentType = value; }
+			get { return _independentType; }
+			internal set { _independentType = value; }
         }
 
         public string DependentType
         {
-			get { return _depenentType; }
-			internal set { _depenentType = value; }
+			get { return _dependentType; }
+			internal set { _dependentType = value; }
         }
 
         public double[] Independent

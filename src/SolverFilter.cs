@@ -88,10 +88,10 @@ namespace Melmedex.SolverManager.ServerLib
                     // Retrieve the property definition
                     prop.Name = node.Name;
                     prop.Category = node.GetAttribute("group", "");
-                    string str = node.GetAttribute("priority", "");
+                    string priority = node.GetAttribute("priority", "");
                     // The priority attribute must be an integer string; Convert.ToInt32 throws on
                     // non-numeric text and returns zero for a null string.
-                    prop.Priority = Convert.ToInt32(str);
+                    prop.Priority = Convert.ToInt32(priority);
 
                     cls.Add(prop);
 

@@ -115,10 +115,10 @@ namespace Melmedex.SolverManager.ServerLib
                         // Create the supported pair
                         string solverPhysicsName = physicsIterator.Current.GetAttribute("PhysicsType", "");
                         SolverPhysics physics = ParsePhysicsString(solverPhysicsName);
-                        string AnalysisTypeName = physicsIterator.Current.GetAttribute("AnalysisType", "");
+                        string analysisTypeName = physicsIterator.Current.GetAttribute("AnalysisType", "");
                         // Analysis type names are matched case-insensitively, unlike physics names
                         // which are case-sensitive.
-                        SolverDomain analysis = (SolverDomain)Enum.Parse(typeof(SolverDomain), AnalysisTypeName, true);
+                        SolverDomain analysis = (SolverDomain)Enum.Parse(typeof(SolverDomain), analysisTypeName, true);
                         PhysicsAnalysis pair = new PhysicsAnalysis(physics, analysis);
 
 
@@ -127,10 +127,10 @@ namespace Melmedex.SolverManager.ServerLib
                         while (fileIterator.MoveNext()) {
                             // Add file path to this entry
                             try {
-                                string str = fileIterator.Current.Value;
+                                string propertyFilePath = fileIterator.Current.Value;
                                 // A missing property file only loses that file; other files and
                                 // pairs for this solver still load.
-                                proxy.Filter.AddSupportedPropertiesFile(pair, str);
+                                proxy.Filter.AddSupportedPropertiesFile(pair, propertyFilePath);
                             }
                             catch (FileNotFoundException) {
                                 // Ignore supported file properties not found
@@ -156,9 +156,9 @@ namespace Melmedex.SolverManager.ServerLib
             // Empty segments are dropped, so "A||B" and a trailing pipe are accepted; an empty
             // string yields None.
             string[] split = physicsString.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (string str in split) {
-                string sub = str.Trim();
-                SolverPhysics ph = (SolverPhysics)Enum.Parse(typeof(SolverPhysics), sub, false);
+            foreach (string segment in split) {
+                string physicsName = segment.Trim();
+                SolverPhysics ph = (SolverPhysics)Enum.Parse(typeof(SolverPhysics), physicsName, false);
                 // Flags are OR-combined, e.g. "A | B" gives A|B; names are trimmed but must match
                 // case exactly.
                 result |= ph;

@@ -311,14 +311,14 @@ namespace Melmedex.SolverManager.ServerLib
             {
                 variation.Independent = new double[timesVec.Count];
                 variation.Dependent = new double[timesVec.Count];
-                var tablevalue = (scalarTable as ICAEObject).getDatabase().getFactory().createCAEPropertyValueByDouble(0, "Time", "s");
+                var time = (scalarTable as ICAEObject).getDatabase().getFactory().createCAEPropertyValueByDouble(0, "Time", "s");
                 variation.IndependentType = "Time";
                 for (uint i = 0; i < timesVec.Count; i++)
                 {
                     var timeValue = timesVec[i + 1] as ICAEPropertyValue;
                     variation.Independent[i] = Convert.ToDouble(timeValue.Value);
-                    tablevalue.Value = variation.Independent[i];
-                    var scalarValue = scalarTable.interpolate(tablevalue);
+                    time.Value = variation.Independent[i];
+                    var scalarValue = scalarTable.interpolate(time);
                     variation.Dependent[i] = Convert.ToDouble(scalarValue.Value);
 
                 }
@@ -410,10 +410,10 @@ namespace Melmedex.SolverManager.ServerLib
                 // it is null and this returns null. Only the first scoping id is resolved.
                 if (_scopingIds == null || _scopingIds.Length <= 0)
                     return null;
-                var nodes = RefMgr.Scope(_scopingIds[0].ToString());
-                if (nodes == null)
+                var scope = RefMgr.Scope(_scopingIds[0].ToString());
+                if (scope == null)
                     return null;
-                return nodes.Nodes;
+                return scope.Nodes;
             }
         }
 
@@ -423,10 +423,10 @@ namespace Melmedex.SolverManager.ServerLib
             {
                 if (_scopingIds == null || _scopingIds.Length <= 0)
                     return null;
-                var elements = RefMgr.Scope(_scopingIds[0].ToString());
-                if (elements == null)
+                var scope = RefMgr.Scope(_scopingIds[0].ToString());
+                if (scope == null)
                     return null;
-                return elements.Elements;
+                return scope.Elements;
             }
         }
 
@@ -436,10 +436,10 @@ namespace Melmedex.SolverManager.ServerLib
             {
                 if (_scopingIds == null || _scopingIds.Length <= 0)
                     return null;
-                var faces = RefMgr.Scope(_scopingIds[0].ToString());
-                if (faces == null)
+                var scope = RefMgr.Scope(_scopingIds[0].ToString());
+                if (scope == null)
                     return null;
-                return faces.Faces;
+                return scope.Faces;
             }
         }
         #endregion
@@ -504,7 +504,7 @@ namespace Melmedex.SolverManager.ServerLib
 
             // A default frame is created first, so a body without inertia or frame data still gets
             // an origin and rotation to copy from.
-            _csys2 = new SMCSys(CAERep, RefMgr);
+            _csys = new SMCSys(CAERep, RefMgr);
 
             GetValue<double>(obj, "Mass", ref _mass); // kg
             GetValue<uint>(obj, "ProtoReferenceId", ref _bodyId);
@@ -522,10 +522,10 @@ namespace Melmedex.SolverManager.ServerLib
                     // A coordinate system already held by CAERep is shared rather than read again.
                     if (CAERep.CoordinateSystems.ContainsKey(csysObj.Id))
                     {
-                        _csys2 = CAERep.CoordinateSystems[csysObj.Id];
+                        _csys = CAERep.CoordinateSystems[csysObj.Id];
                     }
                     else
-                        _csys2.Read(csysObj);
+                        _csys.Read(csysObj);
                 }
             }
 
@@ -537,12 +537,12 @@ namespace Melmedex.SolverManager.ServerLib
             {
                 // The rotation is taken as a flat array of 9 entries (3x3) and the origin as 3
                 // entries.
-                _principalMomentAxes[i] = _csys2.Rotation[i];
+                _principalMomentAxes[i] = _csys.Rotation[i];
             }
 
             for (int i = 0; i < 3; i++)
             {
-                _centroid[i] = _csys2.Origin[i];
+                _centroid[i] = _csys.Origin[i];
             }
 
             GetValue<string>(obj, "GeometryType", ref _bodyType);
@@ -558,7 +558,7 @@ namespace Melmedex.SolverManager.ServerLib
             return 0;
         }
 
-        private SMCSys _csys2;
+        private SMCSys _csys;
 
         private string _materialName = "";
         public string MaterialName { get { return _materialName; } }
@@ -581,7 +581,7 @@ namespace Melmedex.SolverManager.ServerLib
 
         private double[] _principalMomentAxes = new double[9];
         public double[] PrincipalMomentAxes { get { return _principalMomentAxes; } }
-        public SMCSys Xform { get { return _csys2; } }
+        public SMCSys Xform { get { return _csys; } }
 
         private string _bodyType = "";
         public string GeometryType { get { return _bodyType; } }
