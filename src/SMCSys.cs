@@ -35,15 +35,15 @@ namespace Melmedex.SolverManager.ServerLib
 
             base.Read(obj);
 
-            ICAEObject q = obj.getChild("Matrix3X3", "Matrix3X3");
-            GetValue(q, "Row0", ref v);
+            ICAEObject matrixObj = obj.getChild("Matrix3X3", "Matrix3X3");
+            GetValue(matrixObj, "Row0", ref v);
             v.CopyTo(_rot, 0);
-            GetValue(q, "Row1", ref v);
+            GetValue(matrixObj, "Row1", ref v);
             v.CopyTo(_rot, 3);
-            GetValue(q, "Row2", ref v);
+            GetValue(matrixObj, "Row2", ref v);
             v.CopyTo(_rot, 6);
-            ICAEObject t = obj.getChild("DSGePoint3d", "DSGePoint3d");
-            GetValue(t, "Coordinates", ref v);
+            ICAEObject pointObj = obj.getChild("DSGePoint3d", "DSGePoint3d");
+            GetValue(pointObj, "Coordinates", ref v);
             v.CopyTo(_rot, 9);
             _origin[0] = _rot[0 + 9];
             _origin[1] = _rot[1 + 9];

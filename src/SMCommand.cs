@@ -47,8 +47,7 @@ namespace Melmedex.SolverManager.ServerLib
                 int parsed;
                 // The parent name is parsed as Int32 and then cast. A non-numeric name leaves
                 // parentId at 0. A negative number wraps around, so "-1" becomes 4294967295.
-                bool isValid = Int32.TryParse(sParentId, out parsed);
-                if (isValid)
+                if (Int32.TryParse(sParentId, out parsed))
                 {
                     this.parentId = (UInt32)parsed;
                 }

@@ -32,16 +32,16 @@ namespace Melmedex.SolverManager.ServerLib
             GetValue(obj, "SolutionName", ref _solutionName);
             if (obj.hasExternalObject("AnalysisSettings"))
             {
-                var getExtAnalysisObj = obj.getExternalObject("AnalysisSettings");
+                var extAnalysisObj = obj.getExternalObject("AnalysisSettings");
                 var doc = new XmlDocument();
-                doc.LoadXml(getExtAnalysisObj.XML);
+                doc.LoadXml(extAnalysisObj.XML);
                 // Only the first SolverFileControls node is used; with none, the directory stays
                 // an empty string.
-                var getCondensePartSettings = doc.SelectNodes("/AnalysisSettings/CondensePartSettings/SolverFileControls");
-                if (getCondensePartSettings.Count > 0)
+                var solverFileControlsNodes = doc.SelectNodes("/AnalysisSettings/CondensePartSettings/SolverFileControls");
+                if (solverFileControlsNodes.Count > 0)
                 {
-                    var getSolverFileControlsNode = (getCondensePartSettings[0] as XmlNode);
-                    _solverFilesDirectory = getSolverFileControlsNode["SolverFilesDirectory"].InnerText;
+                    var solverFileControlsNode = solverFileControlsNodes[0];
+                    _solverFilesDirectory = solverFileControlsNode["SolverFilesDirectory"].InnerText;
                 }
 
             }

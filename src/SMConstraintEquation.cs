@@ -43,12 +43,12 @@ namespace Melmedex.SolverManager.ServerLib
             // zero-based arrays.
             for (uint nChild = 1; nChild <= caeTermobjs.Count; nChild++)
             {
-                ICAEObject caeTerms = caeTermobjs[nChild] as ICAEObject;
+                ICAEObject caeTerm = caeTermobjs[nChild] as ICAEObject;
                 uint sel = 0;
 
                 // Maps the term name to a degree-of-freedom index: velocities 0 to 2, angular
                 // velocities 3 to 5, accelerations 6 to 8, angular accelerations 9 to 11.
-                switch (caeTerms.Name)
+                switch (caeTerm.Name)
                 {
                     case "VX":
                         sel = 0;
@@ -91,12 +91,12 @@ namespace Melmedex.SolverManager.ServerLib
                         break;
                 }
                 iDofs[nChild - 1] = sel;
-                ICAEPropertyValue val = caeTerms.getProperty("Coefficient");
+                ICAEPropertyValue val = caeTerm.getProperty("Coefficient");
                 // The cast unboxes, so the stored value must be a double and the joint id below a
                 // uint, or it throws.
                 dCoefs[nChild - 1] = (double)val.Value;
-                ICAEPropertyValue valD = caeTerms.getProperty("JointId");
-                iJointIds[nChild - 1] = (uint)valD.Value;
+                ICAEPropertyValue jointIdVal = caeTerm.getProperty("JointId");
+                iJointIds[nChild - 1] = (uint)jointIdVal.Value;
             }
             return 0;
         }

@@ -57,18 +57,18 @@ namespace Melmedex.SolverManager.ServerLib
                 String refName = (vector[i]).ToString();
                 ICAEScoping s = RefMgr.Scope(refName);
                 IMelvirenEnumerable en = (IMelvirenEnumerable)s;
-                IMelvirenEnumerator until = en.GetEnumerator();
-                while (until.MoveNext())
+                IMelvirenEnumerator enumerator = en.GetEnumerator();
+                while (enumerator.MoveNext())
                 {
-                    ICAEReference c1 = (ICAEReference)until.Current;
+                    ICAEReference reference = (ICAEReference)enumerator.Current;
                     if (i == 1)
                     {
-                        _contact.Add(c1);
+                        _contact.Add(reference);
 
                     }
                     else if (i == 2)
                     {
-                        _target.Add(c1);
+                        _target.Add(reference);
 
                     }
                 }

@@ -22,22 +22,22 @@ namespace Melmedex.SolverManager.ServerLib
         override public int Read(Melmedex.Common.Interop.CAERepObjects.ICAEObject obj)
         {
             base.Read(obj);
-            uint cs = 0;
-            GetValue(obj, "RefCoordSysId", ref cs);
+            uint csysId = 0;
+            GetValue(obj, "RefCoordSysId", ref csysId);
             // Id 0 means no reference system, and CoordinateSystem stays null.
-            if (cs != 0)
+            if (csysId != 0)
             {
                 // Uses an already read system if the id is known; otherwise it is read here from
                 // the database and not added to CoordinateSystems.
-                if (CAERep.CoordinateSystems.ContainsKey(cs))
+                if (CAERep.CoordinateSystems.ContainsKey(csysId))
                 {
-                    coordinateSystem = CAERep.CoordinateSystems[cs];
+                    coordinateSystem = CAERep.CoordinateSystems[csysId];
                 }
                 else
                 {
                     ICAEDatabase db = obj.getDatabase();
                     ICAEFactory f = db.getFactory();
-                    ICAEIdentity ident = f.createCAEIdentity("CoordinateSystemRep", "CoordinateSystemRep", cs);
+                    ICAEIdentity ident = f.createCAEIdentity("CoordinateSystemRep", "CoordinateSystemRep", csysId);
                     ICAEObject caesys = obj.getObjectById(ident);
                     if (caesys != null)
                     {

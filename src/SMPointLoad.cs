@@ -26,25 +26,25 @@ namespace Melmedex.SolverManager.ServerLib
             IMelvirenEnumerator en = (sc as IMelvirenEnumerable).GetEnumerator();
             en.MoveNext();
 
-            ICAEReference newRef = (ICAEReference)(en.Current as ICAEReference);
+            ICAEReference newRef = en.Current as ICAEReference;
             this.partId = (uint)newRef.PartId;
 
             ICAEObject locObj = obj.getChild("DSGePoint3d", "Location");
 
             GetValue<double>(locObj, "Coordinates", ref location);
 
-            uint _csysId = 0;
-            GetValue<uint>(obj, "RefCoordSysId", ref _csysId);
-            if (CAERep.CoordinateSystems.ContainsKey(_csysId ))
+            uint csysId = 0;
+            GetValue<uint>(obj, "RefCoordSysId", ref csysId);
+            if (CAERep.CoordinateSystems.ContainsKey(csysId ))
             {
-                coordinateSystem = CAERep.CoordinateSystems[_csysId];
+                coordinateSystem = CAERep.CoordinateSystems[csysId];
             }
             else
             {
-                ICAEDatabase CAEDatabase = obj.getDatabase();
-                ICAEFactory CAEFactory = CAEDatabase.getFactory();
-                ICAEIdentity identify = CAEFactory.createCAEIdentity("CoordinateSystemRep", "CoordinateSystemRep", _csysId);
-                ICAEObject retObj = obj.getObjectById(identify);
+                ICAEDatabase db = obj.getDatabase();
+                ICAEFactory factory = db.getFactory();
+                ICAEIdentity identity = factory.createCAEIdentity("CoordinateSystemRep", "CoordinateSystemRep", csysId);
+                ICAEObject retObj = obj.getObjectById(identity);
                 if (retObj != null)
                 {
                     coordinateSystem = new SMCSys(CAERep, RefMgr);

@@ -14,7 +14,7 @@ namespace Melmedex.SolverManager.ServerLib
         private string _host;
         private string _queue;
 
-        private string _externalObject;
+        private string _solverSettings;
 
         public SMSolver()
         {
@@ -38,7 +38,7 @@ namespace Melmedex.SolverManager.ServerLib
             GetValue<string>(pObj, "SolveManager", ref _host);
 
             ICAEExternalObject exObj = obj.getExternalObject("AnalysisSettings");
-            _externalObject = exObj.XML;
+            _solverSettings = exObj.XML;
 
             return 0;
         }
@@ -71,7 +71,7 @@ namespace Melmedex.SolverManager.ServerLib
         }
         public string SolverSettings
         {
-            get { return _externalObject; }
+            get { return _solverSettings; }
         }
 
         public  string AnalysisType
